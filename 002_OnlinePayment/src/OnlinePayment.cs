@@ -78,4 +78,51 @@ namespace OnlinePayment
         Customer = 1,
         Both = 2
     }
+
+    /// <summary>
+    /// Keys of OperationData: the CliSiTef field code (TipoCampo) each value came back under. The
+    /// codes from 90001 on are no field's: the project writes the first two itself, and the public
+    /// interface names no code for the wallet fields after them, so they stay empty.
+    /// </summary>
+    public static class OperationResult
+    {
+        public const int ModalityCode = 100;//100-Modalidade de pagamento xxnn
+        public const int IDCarteiraDigital = 106;//106-Identificador da carteira digital
+        public const int NomeCarteiraDigital = 107;//107-Nome da carteira digital
+        public const int BandeiraCarteiraDigital = 108;//108-Bandeira do cartão escolhido na carteira
+        public const int ValorAprovadoCarteiraDigital = 109;//109-Valor aprovado
+        public const int PrimeiraViaComprovante = 121;//121-Via do cliente
+        public const int SegundaViaComprovante = 122;//122-Via do estabelecimento
+        public const int Rede = 131;//131-Rede autorizadora
+        public const int BandeiraCartao = 132;//132-Bandeira
+        public const int NSU = 133;//133-NSU SiTef
+        public const int NSUHost = 134;//134-NSU do host autorizador
+        public const int CodigoAutorizacao = 135;//135-Código de autorização
+        public const int ValorAprovadoComDesctoCarteiraDigital = 148;//148-Valor aprovado com desconto, em centavos
+        public const int NumeroTitulo = 90001;
+        public const int TipoOperacao = 90002;
+        public const int CodAutorizadorCarteiraDigital = 90003;
+        public const int CodConvenioCarteiraDigital = 90004;
+        public const int ValorProdutoCarteiraDigital = 90005;
+        public const int CodPSPCarteiraDigital = 90006;
+        public const int RespSolicitanteCarteiraDigital = 90007;
+    }
+
+    /// <summary>
+    /// Return codes of the CliSiTef functions.
+    /// </summary>
+    public enum TipoRetornoTEF
+    {
+        RetornoOk = 0,
+        RetornoContinue = 10000
+    }
+
+    /// <summary>
+    /// Ids the host receives in DisplayErrorEventArgs.IdEvent.
+    /// </summary>
+    public enum OnlinePaymentEvent
+    {
+        PendingOperationsFound = 1,//Transações pendentes encontradas, em JSON
+        SitefCancelation = 2//Transações pendentes desfeitas
+    }
 }

@@ -234,7 +234,7 @@ namespace OnlinePayment
                 FileTarget logfile = new FileTarget("logfile")
                 { FileName = "logs/OnlinePayment.log" };
 
-                config.AddRule(LogLevel.Trace, LogLevel.Fatal, logfile, new string[] { "*" });
+                config.AddRule(LogLevel.Trace, LogLevel.Fatal, logfile, "*");
 
                 LogManager.Configuration = config;
             }

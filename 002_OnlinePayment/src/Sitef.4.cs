@@ -367,7 +367,7 @@ namespace OnlinePayment
 
 			// The restore point is written only after the operation finished, so it can later be
 			// confirmed or undone.
-			if (!CreateRestorePoint()) return false;
+			if (!CreateRestorePoint(operationInfo.ValorTotal)) return false;
 
 			return true;
 		}

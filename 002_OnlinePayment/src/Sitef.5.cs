@@ -7,39 +7,8 @@ namespace OnlinePayment
 	/// Payment integration that builds the list of transaction codes for an operation and checks
 	/// the store, terminal, server and pin-pad settings before the TEF is started.
 	/// </summary>
-	public class Sitef : OnlinePaymentBase
+	public partial class Sitef : OnlinePaymentBase
 	{
-		/// <summary>
-		/// Settings snapshot that VerifySiTefParameters compares against the current properties.
-		/// While InitialCompany is null the comparison is skipped.
-		/// </summary>
-		private string InitialCompany;
-		private string InitialTerminal;
-		private string InitialServerAddress;
-		private string InitialPinPadPort;
-		private bool InitialTypedCreditCard;
-		private bool InitialTypedDebitCard;
-
-		public string Company { get; set; }
-		public string Terminal { get; set; }
-		public string PinPadPort { get; set; }
-		public bool PinPadConnected { get; set; }
-		public short CreditCardMinInstallments { get; set; }
-		public short CreditCardMaxInstallments { get; set; }
-		public bool CredCardStoreInterest { get; set; }
-		public bool CredCardAdmInterest { get; set; }
-		public bool CredCardChooseInstallments { get; set; }
-		public short CreditCardInstallmentsInterest { get; set; }
-		public short CreditCardToAboveAlwaysStore { get; set; }
-		public short CreditCardToAboveAlwaysAdm { get; set; }
-		public bool TypedCreditCard { get; set; }
-		public bool TypedDebitCard { get; set; }
-		/// <summary>
-		/// Codes are matched in bracketed form, e.g. "[15][23]". This must not be null, because
-		/// every rule in LoadRestrictions calls IndexOf on it.
-		/// </summary>
-		public string PaymentTypesRestrictions { get; set; }
-
         /// <summary>
         /// Builds a semicolon-terminated list of the codes whose rule evaluates to true, e.g.
         /// "10;11;23;". It returns an empty string when no rule is true. Each key may be added only

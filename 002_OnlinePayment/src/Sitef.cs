@@ -30,6 +30,10 @@ namespace OnlinePayment
 
 
         #region Variables
+        /// <summary>
+        /// Settings snapshot that VerifySiTefParameters compares against the current properties.
+        /// While InitialCompany is null the comparison is skipped.
+        /// </summary>
         private string InitialCompany;
         private string InitialTerminal;
         private string InitialServerAddress;
@@ -130,8 +134,6 @@ namespace OnlinePayment
         #endregion
 
         #region Properties
-        public static Dictionary<string, SitefBandeiras> Bandeiras => _Bandeiras;
-
         public string Company { get; set; }
 
         public string Terminal { get; set; }
@@ -178,6 +180,10 @@ namespace OnlinePayment
 
         public bool TypedDebitCard { get; set; }
 
+        /// <summary>
+        /// Codes are matched in bracketed form, e.g. "[15][23]". This must not be null, because
+        /// every rule in LoadRestrictions calls IndexOf on it.
+        /// </summary>
         public string PaymentTypesRestrictions { get; set; }
 
         public string ProductList { get; set; }

@@ -1,0 +1,88 @@
+/* INI files as the Windows profile calls keep them, for the C stand-ins: sections in brackets,
+   key=value lines, keys matched without regard to case. A '\' in a path is a folder separator. */
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <strings.h>
+
+static void ini_path(const char *in, char *out, size_t size)
+{
+    snprintf(out, size, "%s", in);
+    for (char *c = out; *c; c++)
+        if (*c == '\\') *c = '/';
+}
+
+/* The whole file, NUL-terminated, or an empty text when it does not exist. */
+static char *ini_load(const char *path)
+{
+    FILE *f = fopen(path, "rb");
+    long size = 0;
+    if (f) { fseek(f, 0, SEEK_END); size = ftell(f); rewind(f); }
+    char *text = calloc(size + 1, 1);
+    if (f) { size = fread(text, 1, size, f); text[size] = 0; fclose(f); }
+    return text;
+}
+
+/* Whether line (up to its end) is "[section]" or "key=...". */
+static int ini_is_section(const char *line, const char *section)
+{
+    size_t n = strlen(section);
+    return line[0] == '[' && strncasecmp(line + 1, section, n) == 0 && line[n + 1] == ']';
+}
+
+static int ini_is_key(const char *line, const char *key)
+{
+    size_t n = strlen(key);
+    return strncasecmp(line, key, n) == 0 && line[n] == '=';
+}
+
+/* Copies the value of section/key into value; 0 when absent. */
+__attribute__((unused)) static int ini_get(const char *file, const char *section, const char *key, char *value, size_t size)
+{
+    char path[4096];
+    ini_path(file, path, sizeof path);
+    char *text = ini_load(path);
+    int in_section = 0, found = 0;
+    for (char *line = strtok(text, "\r\n"); line && !found; line = strtok(NULL, "\r\n"))
+    {
+        if (line[0] == '[') in_section = ini_is_section(line, section);
+        else if (in_section && ini_is_key(line, key))
+        {
+            snprintf(value, size, "%s", line + strlen(key) + 1);
+            found = 1;
+        }
+    }
+    free(text);
+    return found;
+}
+
+/* Writes section/key=value, replacing the key, adding it at the end of its section, or adding the
+   section at the end of the file; 0 when the file cannot be written. */
+__attribute__((unused)) static int ini_set(const char *file, const char *section, const char *key, const char *value)
+{
+    char path[4096];
+    ini_path(file, path, sizeof path);
+    char *text = ini_load(path);
+    FILE *out = fopen(path, "wb");
+    if (!out) { free(text); return 0; }
+    int in_section = 0, written = 0;
+    for (char *line = strtok(text, "\r\n"); line; line = strtok(NULL, "\r\n"))
+    {
+        if (line[0] == '[')
+        {
+            if (in_section && !written) { fprintf(out, "%s=%s\n", key, value); written = 1; }
+            in_section = ini_is_section(line, section);
+        }
+        else if (in_section && !written && ini_is_key(line, key))
+        {
+            fprintf(out, "%s=%s\n", key, value);
+            written = 1;
+            continue;
+        }
+        fprintf(out, "%s\n", line);
+    }
+    if (!written)
+        in_section ? fprintf(out, "%s=%s\n", key, value) : fprintf(out, "[%s]\n%s=%s\n", section, key, value);
+    free(text);
+    return fclose(out) == 0;
+}
