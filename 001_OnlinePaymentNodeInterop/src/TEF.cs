@@ -447,8 +447,8 @@ namespace OnlinePaymentNodeInterop
                 e.Value = defaultMenuValues[e.Header];
                 result = true;
             }
-            else if (OnlinePayment.Operation.OperationType == OnlinePaymentType.ReimpressaoCupom &&
-                OnlinePayment.Operation.AdmSelectedOption == AdministrativeOption.Reimpressao)
+            else if (OnlinePayment.Operation.OperationType == OnlinePaymentType.Administration &&
+                OnlinePayment.Operation.AdmSelectedOption == AdministrativeOption.Reprint)
             {
                 var option = e.Options.FirstOrDefault(o =>
                 o.Value == "Reimpressao de comprovante" ||
@@ -554,9 +554,9 @@ namespace OnlinePaymentNodeInterop
             _lastLogOnCollectStatus = string.Empty;
             LogConfig.Debug($"Interop - {nameof(OnlinePayment_ConfirmInformation)} - Args: {JsonConvert.SerializeObject(e)}");
 
-            // Ok is set before the host is called, so it remains the answer when there is no
+            // Yes is set before the host is called, so it remains the answer when there is no
             // handler or the message is empty. The host callback is not awaited.
-            e.Return = MessageWindowReturn.Ok;
+            e.Return = MessageWindowReturn.Yes;
 
             if (!string.IsNullOrWhiteSpace(e.Message) && ConfirmInformationEvent != null)
             {
@@ -690,8 +690,8 @@ namespace OnlinePaymentNodeInterop
             // Invalid numbers throw before the terminal is contacted.
             var operationInfo = new OperationInfo
             {
-                OperationType = OnlinePaymentType.CartaoDebito,
-                TipoOperacaoDebito = TipoOperacaoCartaoDebito.VendaAvista,
+                OperationType = OnlinePaymentType.DebitCard,
+                TipoOperacaoDebito = TipoOperacaoCartaoDebito.AV,
                 ValorTotal = decimal.Parse(ObjectExtension.GetPropValue(input, "amount")),
                 NumeroCupom = long.Parse(ObjectExtension.GetPropValue(input, "coupon"))
             };
@@ -725,7 +725,7 @@ namespace OnlinePaymentNodeInterop
 
             var operationInfo = new OperationInfo
             {
-                OperationType = OnlinePaymentType.CartaoCredito,
+                OperationType = OnlinePaymentType.CreditCard,
                 TipoOperacaoCredito = typeOperation,
                 ValorTotal = decimal.Parse(ObjectExtension.GetPropValue(input, "amount")),
                 NumeroCupom = long.Parse(ObjectExtension.GetPropValue(input, "coupon")),
@@ -743,7 +743,7 @@ namespace OnlinePaymentNodeInterop
             // Prepaid recharge takes no amount or coupon from the input.
             var operationInfo = new OperationInfo
             {
-                OperationType = OnlinePaymentType.CartaoPrePagoRecarga
+                OperationType = OnlinePaymentType.PrePaidCharge
             };
 
             return await StartOperation(operationInfo);
@@ -754,12 +754,12 @@ namespace OnlinePaymentNodeInterop
             _lastLogOnCollectStatus = string.Empty;
             LogConfig.Debug($"Interop - {nameof(StartVoucherCard)} - Args: {JsonConvert.SerializeObject(input)}");
 
-            // Under Sitef, a voucher sale runs as a debit voucher sale. Other providers run it
+            // Under Sitef, a voucher sale runs as a debit sale at sight. Other providers run it
             // through the function tree instead.
             var operationInfo = new OperationInfo
             {
-                OperationType = OnlinePayment is Sitef ? OnlinePaymentType.CartaoDebito : OnlinePaymentType.FunctionTree,
-                TipoOperacaoDebito = OnlinePayment is Sitef ? TipoOperacaoCartaoDebito.VendaAvistaVoucher : TipoOperacaoCartaoDebito.VendaAvista,
+                OperationType = OnlinePayment is Sitef ? OnlinePaymentType.DebitCard : OnlinePaymentType.Payment,
+                TipoOperacaoDebito = OnlinePayment is Sitef ? TipoOperacaoCartaoDebito.AV : TipoOperacaoCartaoDebito.AV,
                 ValorTotal = decimal.Parse(ObjectExtension.GetPropValue(input, "amount")),
                 NumeroCupom = long.Parse(ObjectExtension.GetPropValue(input, "coupon"))
             };
@@ -776,7 +776,7 @@ namespace OnlinePaymentNodeInterop
 
             var operationInfo = new OperationInfo
             {
-                OperationType = OnlinePaymentType.FunctionTree,
+                OperationType = OnlinePaymentType.Payment,
                 TipoOperacaoCredito = typeOperation,
                 ValorTotal = decimal.Parse(ObjectExtension.GetPropValue(input, "amount")),
                 NumeroCupom = long.Parse(ObjectExtension.GetPropValue(input, "coupon")),
@@ -797,8 +797,8 @@ namespace OnlinePaymentNodeInterop
 
             var operationInfo = new OperationInfo
             {
-                OperationType = OnlinePaymentType.ReimpressaoCupom,
-                AdmSelectedOption = AdministrativeOption.Reimpressao,
+                OperationType = OnlinePaymentType.Administration,
+                AdmSelectedOption = AdministrativeOption.Reprint,
                 NumeroCupom = long.Parse(ObjectExtension.GetPropValue(input, "coupon")),
                 Nsu = ObjectExtension.GetPropValue(input, "controlCode"),
                 ValorTotal = decimal.Parse(ObjectExtension.GetPropValue(input, "amount")),
@@ -900,10 +900,10 @@ namespace OnlinePaymentNodeInterop
 
             var operationInfo = new OperationInfo()
             {
-                OperationType = OnlinePaymentType.ConfirmacaoCancelamento,
+                OperationType = OnlinePaymentType.Cancel,
                 SourceOperationType = cancellingType,
                 TipoOperacaoCredito = typeOperation,
-                TipoOperacaoDebito = TipoOperacaoCartaoDebito.VendaAvistaVoucher,
+                TipoOperacaoDebito = TipoOperacaoCartaoDebito.AV,
                 NumeroCupom = long.Parse(ObjectExtension.GetPropValue(input, "coupon")),
                 Nsu = ObjectExtension.GetPropValue(input, "controlCode").TrimStart('0').PadLeft(6, '0'),
                 CodigoAutorizacao = ObjectExtension.GetPropValue(input, "authorizationCode"),
@@ -1119,8 +1119,8 @@ namespace OnlinePaymentNodeInterop
                     // Cancellation confirmations and reprints are finished right away. Sales stay
                     // pending until the host calls StartConfirmCurrentOperation,
                     // StartUndoConfirmedTransactions or StartCancelCurrentOperation.
-                    if (input.OperationType == OnlinePaymentType.ConfirmacaoCancelamento ||
-                        input.AdmSelectedOption == AdministrativeOption.Reimpressao)
+                    if (input.OperationType == OnlinePaymentType.Cancel ||
+                        input.AdmSelectedOption == AdministrativeOption.Reprint)
                     {
                         OnlinePayment.FinishTransactions(true);
                     }
@@ -1269,19 +1269,20 @@ namespace OnlinePaymentNodeInterop
             else
             {
                 // When the library gives no modality code, it is built from a two-digit mode and a
-                // two-digit type. Debit gives "0100". Credit gives "0200", or "0202" for Parcelado
-                // and "0203" for ParceladoLojista. Any other operation type also gets mode "02".
-                var modeCode = (input.OperationType == OnlinePaymentType.CartaoDebito) ? "01" : "02";
+                // two-digit type, as the library's own xxnn codes. Debit gives "0100". Credit gives
+                // "0200", or "0202" for FL (store installments) and "0203" for FA (administrator
+                // installments). Any other operation type also gets mode "02".
+                var modeCode = (input.OperationType == OnlinePaymentType.DebitCard) ? "01" : "02";
                 var typeCode = "00";
 
-                if (input.OperationType == OnlinePaymentType.CartaoCredito)
+                if (input.OperationType == OnlinePaymentType.CreditCard)
                 {
                     switch (input.TipoOperacaoCredito)
                     {
-                        case TipoOperacaoCartaoCredito.Parcelado:
+                        case TipoOperacaoCartaoCredito.FL:
                             typeCode = "02";
                             break;
-                        case TipoOperacaoCartaoCredito.ParceladoLojista:
+                        case TipoOperacaoCartaoCredito.FA:
                             typeCode = "03";
                             break;
                     }

@@ -4,12 +4,14 @@
    card checks by the Luhn rule and the expiry date, brand and network from the card number, NSUs
    from a counter kept in the file CliSiTef.nsu, receipts laid out from the sale. Each approved
    payment stays pending until FinalizaFuncaoSiTefInterativo confirms or undoes it. The journal
-   CliSiTef.jrn notes each function started, with its restrictions, and each payment finalized;
+   CliSiTef.jrn notes each function started, with its restrictions, each payment finalized and each
+   cancellation;
    receipts are kept as CliSiTef.<NSU> for reprints. All files are in the working folder, where
    Sitef writes CliSiTef.ini. */
 #include <netdb.h>
 #include <time.h>
 #include <unistd.h>
+#include <stdarg.h>
 #include "ini.h"
 #include "cards.h"
 
@@ -24,7 +26,7 @@ static struct
 {
     int function, step, active, next, i, count, form, installments, choice;
     long cents, nsu;
-    char kind, answer[256], coupon[32], date[16], time[16], card[32], expiry[8], phone[16], carrier[16], wallet[32], number[8], asked[16], message[64];
+    char kind, answer[256], coupon[32], date[16], time[16], card[32], expiry[8], phone[16], carrier[16], wallet[32], number[8], asked[16], message[64], cvv[8];
     struct { int field; char text[2048]; } results[24];
 } op;
 
@@ -69,11 +71,14 @@ static long last_nsu(void)
     return nsu;
 }
 
-static void journal(const char *what, int index)
+static void journal(const char *format, ...)
 {
+    va_list args;
+    va_start(args, format);
     FILE *f = fopen("CliSiTef.jrn", "a");
-    fprintf(f, "%s cupom=%s pagamento=%s nsu=%06ld\n", what, pending[index].coupon, pending[index].number, pending[index].nsu);
+    vfprintf(f, format, args);
     fclose(f);
+    va_end(args);
 }
 
 /* "DD/MM/AAAA HH:MM:SS" of the function's date and time. */
@@ -85,7 +90,8 @@ static const char *when(void)
 }
 
 /* Approves the function: a new NSU, the payment's number in the coupon, both receipt copies with
-   the lines given, kept for reprints and pending until finalized. */
+   the lines given, kept for reprints. A payment stays pending until finalized; a cancellation, an
+   administrative function, is final at once. */
 static void approve(const char *title, const char *lines)
 {
     int number = 1;
@@ -113,7 +119,7 @@ static void approve(const char *title, const char *lines)
     char name[32];
     snprintf(name, sizeof name, "CliSiTef.%06ld", op.nsu);
     if ((f = fopen(name, "w"))) { fprintf(f, "%s\f%s", receipt[0], receipt[1]); fclose(f); }
-    if (pendings < 64)
+    if (op.function != 200 && pendings < 64)
     {
         snprintf(pending[pendings].coupon, sizeof pending[0].coupon, "%s", op.coupon);
         snprintf(pending[pendings].number, sizeof pending[0].number, "%s", op.number);
@@ -152,7 +158,8 @@ again:
             snprintf(op.card, sizeof op.card, "%.31s", op.answer);
             ASK(30, 513, 4, 4, "Forneca a data de vencimento do cartao (MMAA)");
             snprintf(op.expiry, sizeof op.expiry, "%.7s", op.answer);
-            ASK(30, 514, 3, 4, "Forneca o codigo de seguranca do cartao");
+            ASK(30, 514, 0, 4, "Forneca o codigo de seguranca do cartao");
+            snprintf(op.cvv, sizeof op.cvv, "%.7s", op.answer);
             op.form = 1;
             op.installments = 1;
             if (op.kind == 'C' || op.kind == 'P')
@@ -207,6 +214,7 @@ again:
         }
         else if (op.function == 200)
         {
+            ASK(4, 0, 0, 0, "Selecione o produto");
             ASK(21, 0, 0, 0, "1:Cartao de Debito;2:Cartao de Credito;");
             ASK(30, 500, 1, 8, "Forneca o codigo do supervisor");
             ASK(30, 515, 8, 8, "Data da transacao (DDMMAAAA)");
@@ -220,6 +228,7 @@ again:
             }
             snprintf(text, sizeof text, "NSU ORIGINAL: %06d DE %.2s/%.2s/%.4s\n", op.i, op.asked, op.asked + 2, op.asked + 4);
             approve("CANCELAMENTO DE VENDA", text);
+            journal("CANCELADA nsu=%06d por nsu=%06ld\n", op.i, op.nsu);
         }
         else if (op.function == 110)
         {
@@ -286,10 +295,12 @@ again:
 /* The code that refuses the card sale, with its message, or 0. */
 static int refusal(void)
 {
-    const char *messages[] = { "Transacao negada: cartao invalido", "Transacao negada: cartao vencido", "Transacao negada: numero de parcelas invalido" };
-    int code = !luhn(op.card) ? 14 : !valid_expiry(op.expiry) ? 54 : (op.form == 2 || op.form == 3) && op.installments < 2 ? 12 : 0;
-    if (code) snprintf(op.message, sizeof op.message, "%s", messages[code == 14 ? 0 : code == 54 ? 1 : 2]);
-    return code;
+    /* A card without a security code is sent with none. */
+    int cvv = strspn(op.cvv, "0123456789") == strlen(op.cvv);
+    const char *message = !luhn(op.card) || !cvv ? "Transacao negada: cartao invalido" : !valid_expiry(op.expiry) ? "Transacao negada: cartao vencido"
+        : (op.form == 2 || op.form == 3) && op.installments < 2 ? "Transacao negada: numero de parcelas invalido" : NULL;
+    if (message) snprintf(op.message, sizeof op.message, "%s", message);
+    return !message ? 0 : !luhn(op.card) || !cvv ? 14 : !valid_expiry(op.expiry) ? 54 : 12;
 }
 
 static void card_approve(void)
@@ -335,9 +346,7 @@ int IniciaFuncaoSiTefInterativo(int function, const char *value, const char *cou
     snprintf(op.coupon, sizeof op.coupon, "%s", coupon ? coupon : "");
     snprintf(op.date, sizeof op.date, "%s", date ? date : "");
     snprintf(op.time, sizeof op.time, "%s", time_ ? time_ : "");
-    FILE *f = fopen("CliSiTef.jrn", "a");
-    fprintf(f, "INICIADA funcao=%d cupom=%s restricoes=%s\n", function, op.coupon, extra ? extra : "");
-    fclose(f);
+    journal("INICIADA funcao=%d cupom=%s restricoes=%s\n", function, op.coupon, extra ? extra : "");
     return CONTINUE;
 }
 
@@ -360,7 +369,7 @@ void FinalizaFuncaoSiTefInterativo(int confirm, const char *coupon, const char *
     for (int i = 0; i < pendings; i++)
     {
         if (strcmp(pending[i].coupon, coupon) || (*wanted && strcmp(pending[i].number, wanted))) continue;
-        journal(confirm ? "CONFIRMADA" : "DESFEITA", i);
+        journal("%s cupom=%s pagamento=%s nsu=%06ld\n", confirm ? "CONFIRMADA" : "DESFEITA", pending[i].coupon, pending[i].number, pending[i].nsu);
         pending[i--] = pending[--pendings];
     }
 }
