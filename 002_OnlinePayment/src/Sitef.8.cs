@@ -98,7 +98,7 @@ namespace OnlinePayment
                         header = "";
                         break;
                     case 15:
-                        OnDisplayMessage(this, new DisplayMessageEventArgs() { Destination = MessageDestination.Both, Title = text });
+                        OnDisplayMessage(this, new DisplayMessageEventArgs() { Destination = MessageDestination.Both, Message = text, Title = "TEF" });
                         break;
                     case 16:
                         OnClearDisplayMessage(this);
