@@ -51,7 +51,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A_confirmed_debit_sale_is_confirmed_and_an_unconfirmed_credit_sale_undone_when_finished()
+        public void A_debit_sale_is_confirmed_an_unconfirmed_credit_sale_undone_and_the_debit_cancelled()
         {
             var debit = new OperationInfo { OperationType = OnlinePaymentType.DebitCard, ValorTotal = 10.5m, NumeroCupom = 501 };
             Assert.True(Tef.StartOperation(ref debit));
@@ -74,6 +74,12 @@ namespace Tests
             Assert.True(Tef.FinishTransactions());
             Assert.Contains($"CONFIRMADA controle={control}", Journal);
             Assert.Contains($"DESFEITA controle={creditControl}", Journal);
+
+            var cancel = new OperationInfo { OperationType = OnlinePaymentType.Cancel, NumeroCupom = 504, Nsu = nsu };
+            Assert.True(Tef.StartOperation(ref cancel));
+            Assert.Contains($"NSU CANCELADO: {nsu}", Tef.OperationData[OperationResult.PrimeiraViaComprovante]);
+            Assert.True(Tef.FinishTransactions());
+            Assert.Contains($"CANCELADA controle={control}", Journal);
         }
 
         [Fact]

@@ -163,8 +163,8 @@ namespace OnlinePayment
             OperationData[OperationResult.PrimeiraViaComprovante] = shortReceipt.ToString();
             OperationData[OperationResult.SegundaViaComprovante] = receipt.ToString();
 
-            // A reprint leaves nothing pending.
-            if (operationInfo.OperationType != OnlinePaymentType.Administration)
+            // Only sales stay pending: a cancellation or a reprint is final.
+            if (operationInfo.OperationType != OnlinePaymentType.Administration && operationInfo.OperationType != OnlinePaymentType.Cancel)
                 _pending[OperationData[OperationResult.NSU]] = (id, false);
             return true;
         }

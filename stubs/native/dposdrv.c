@@ -3,7 +3,7 @@
    its data (dposdrv.dat: the card in the pin pad, the PBM networks, authorizations and medicines)
    from the folder it was loaded from, and keeps there its NSU counter (dposdrv.nsu), its journal
    (dposdrv.jrn) and each transaction's receipts (dposdrv.<control>). It shows no screens: each
-   transaction answers from its input and that data, and stays pending until confirmed or undone. */
+   transaction answers from its input and that data; a sale stays pending until confirmed or undone. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <stdarg.h>
@@ -174,7 +174,7 @@ int TransacaoCancelamentoPagamento(char *control)
     save_receipt(number, receipt, receipt);
     snprintf(last_data, sizeof last_data, "000-000 = CNC\r\n001-000 = %06ld\r\n009-000 = 0\r\n012-000 = %09ld\r\n025-000 = %09ld\r\n999-999 = 0\r\n",
         number, 100000000 + number, 100000000 + original);
-    if (pendings < 64) pending[pendings++] = number;
+    journal("CANCELADA", original);
     sprintf(control, "%06ld", number);
     return 0;
 }
