@@ -92,6 +92,7 @@ namespace OnlinePayment
                     case 11:
                     case 12:
                     case 13:
+                    case 16:
                         OnClearDisplayMessage(this);
                         break;
                     case 14:
@@ -99,9 +100,6 @@ namespace OnlinePayment
                         break;
                     case 15:
                         OnDisplayMessage(this, new DisplayMessageEventArgs() { Destination = MessageDestination.Both, Message = text, Title = "TEF" });
-                        break;
-                    case 16:
-                        OnClearDisplayMessage(this);
                         break;
                     case 20:
                         var confirm = new ConfirmInfoEventArgs() { Message = text };

@@ -262,17 +262,23 @@ static int authorization(const char *network, const char *number, char *record39
     return *count > 0;
 }
 
+/* The number in the length characters of a medicine record from offset: the quantity at 13 (4),
+   the maximum price at 17 and the price with the benefit at 26 (9, in cents). */
+static long number_at(const char *medicine, int offset, int length)
+{
+    char field[16] = "";
+    return atol(strncpy(field, medicine + offset, length));
+}
+
 /* Totals of the records in cents: the maximum price, what the customer pays with the benefit. */
 static void totals(const char *medicines, int count, long *total, long *sight)
 {
-    char field[16];
     *total = *sight = 0;
     for (int i = 0; i < count; i++)
     {
         const char *m = medicines + i * MEDICINE;
-        long quantity = atol(strncpy(memset(field, 0, sizeof field), m + 13, 4));
-        *total += quantity * atol(strncpy(memset(field, 0, sizeof field), m + 17, 9));
-        *sight += quantity * atol(strncpy(memset(field, 0, sizeof field), m + 26, 9));
+        *total += number_at(m, 13, 4) * number_at(m, 17, 9);
+        *sight += number_at(m, 13, 4) * number_at(m, 26, 9);
     }
 }
 
@@ -335,8 +341,7 @@ int TransacaoVendaPBM(char *total, const char *coupon, const char *network, cons
     for (int i = 0; i < sold; i++)
     {
         const char *m = medicines + i * MEDICINE;
-        snprintf(line, sizeof line, "%.40s\n  %.13s %ld x R$ %ld,%02ld\n", m + 35, m, atol(strncpy(memset(crm, 0, 16), m + 13, 4)),
-            atol(strncpy(memset(crm, 0, 16), m + 26, 9)) / 100, atol(strncpy(memset(crm, 0, 16), m + 26, 9)) % 100);
+        snprintf(line, sizeof line, "%.40s\n  %.13s %ld x R$ %ld,%02ld\n", m + 35, m, number_at(m, 13, 4), number_at(m, 26, 9) / 100, number_at(m, 26, 9) % 100);
         strcat(receipt, line);
     }
     snprintf(line, sizeof line, "TOTAL: R$ %ld,%02ld\nA PAGAR: R$ %ld,%02ld\nCONTROLE: %06ld", sum / 100, sum % 100, paid / 100, paid % 100, number_sale);
