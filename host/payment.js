@@ -10,7 +10,7 @@ const readline = require('readline');
 const edge = require('edge-js');
 
 const lines = [], readers = [];
-readline.createInterface({ input: process.stdin }).on('line', line => readers.length ? readers.shift()(line) : lines.push(line));
+const reader = readline.createInterface({ input: process.stdin }).on('line', line => readers.length ? readers.shift()(line) : lines.push(line));
 const nextLine = () => new Promise(resolve => lines.length ? resolve(lines.shift()) : readers.push(resolve));
 
 let payment;
@@ -42,5 +42,6 @@ startup(callbacks, async (error, interop) => {
             interop[calls[i]](JSON.parse(input), (error, result) => error ? reject(error) : resolve(result)));
         console.log(`${calls[i]} ${JSON.stringify(results[calls[i]])}`);
     }
-    process.exit(0);
+    // Events a call raised on Node's thread come after its result: node exits once they are printed.
+    reader.close();
 });

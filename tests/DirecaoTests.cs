@@ -78,6 +78,7 @@ namespace Tests
             var cancel = new OperationInfo { OperationType = OnlinePaymentType.Cancel, NumeroCupom = 504, Nsu = nsu };
             Assert.True(Tef.StartOperation(ref cancel));
             Assert.Contains($"NSU CANCELADO: {nsu}", Tef.OperationData[OperationResult.PrimeiraViaComprovante]);
+            Assert.False(Tef.OperationData.ContainsKey(OperationResult.CodigoAutorizacao));
             Assert.True(Tef.FinishTransactions());
             Assert.Contains($"CANCELADA controle={control}", Journal);
         }

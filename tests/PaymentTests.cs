@@ -190,18 +190,22 @@ namespace Tests
         }
 
         [Fact]
-        public async Task Cancelling_and_reprinting_past_sales_are_answered_by_TEF_itself()
+        public async Task Cancelling_and_reprinting_past_sales_by_their_control_code_are_answered_and_confirmed_by_TEF_itself()
         {
             await Start();
             var sale = await Run(Tef.StartDebitCard, Sale(6m), SitefTests.Card, "1230", "123");
-            var nsu = Nsu(sale).Split('=').Last();
-            var reprint = await Run(Tef.StartRePrint, Input(("coupon", 1), ("controlCode", nsu), ("amount", "6"), ("authorizationCode", sale.AuthorizationCode),
+            await Tef.StartConfirmCurrentOperation(Input(("nsus", sale.ControlCode)));
+            await Tef.FinishTefTransactions(None);
+            var reprint = await Run(Tef.StartRePrint, Input(("coupon", 1), ("controlCode", sale.ControlCode), ("amount", "6"), ("authorizationCode", sale.AuthorizationCode),
                 ("documentDate", DateTime.Now.ToString("yyyy-MM-dd")), ("networkCodeTef", sale.NetworkCodeTef)));
             Assert.Equal("REIMPRESSAO\n" + sale.CouponFirstPage, reprint.CouponFirstPage);
 
-            var cancel = await Run(Tef.StartCancellingTransaction, Input(("coupon", 2), ("controlCode", nsu), ("authorizationCode", sale.AuthorizationCode), ("amount", "6"),
+            var cancel = await Run(Tef.StartCancellingTransaction, Sale(6m, ("controlCode", sale.ControlCode), ("authorizationCode", sale.AuthorizationCode),
                 ("documentDate", DateTime.Now.ToString("yyyy-MM-dd")), ("typeOperation", "AV"), ("cancellingType", "DebitCard")));
-            Assert.Contains($"NSU ORIGINAL: {nsu}", cancel.CouponFirstPage);
+            Assert.Contains($"NSU ORIGINAL: {Nsu(sale).Split('=').Last()}", cancel.CouponFirstPage);
+            Assert.Contains($"CONFIRMADA cupom={Nsu(cancel)}", SitefTests.Journal);
+            Assert.DoesNotContain(Received("displayErrorEvent"), e => ((DisplayErrorEventArgs)e).IdEvent == (int)OnlinePaymentEvent.SitefCancelation);
+            Assert.Empty(SitefTests.RestorePoints);
             Assert.Empty(Received("requestDataEvent").Skip(3));
             Assert.Empty(Received("displayMenuEvent"));
         }
@@ -242,6 +246,9 @@ namespace Tests
             Assert.Equal("4890", sale.MedicinesTotalValue);
             Assert.True((bool)await Tef.ConfirmsSalePbm(Input(("controlNumber", sale.ControlNumber))));
             Assert.Equal(sale.PrinterData, await Tef.PrintSalePbm(None));
+
+            // A later session reprints and cancels it.
+            await StartDTEF();
             Assert.Equal(sale.PrinterData, await Tef.ReprintLastSalePbm(Input(("controlCode", sale.ControlNumber))));
             Assert.True((bool)await Tef.CancellationTransactionPbmSale(Input(("controlNumber", sale.ControlNumber), ("reserved", ""))));
         }

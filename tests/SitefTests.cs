@@ -182,6 +182,8 @@ namespace Tests
         {
             Assert.True(Debit());
             var nsu = Tef.OperationData[OperationResult.NSU];
+            Tef.ConfirmTransaction(new[] { nsu });
+            Tef.FinishTransactions();
             Assert.True(Start(Sale(OnlinePaymentType.Cancel), "1", "000001", Today, nsu));
             Assert.Contains($"NSU ORIGINAL: {nsu}", Tef.OperationData[OperationResult.PrimeiraViaComprovante]);
 

@@ -1116,12 +1116,14 @@ namespace OnlinePaymentNodeInterop
                 {
                     result = GetTransactionResult(input);
 
-                    // Cancellation confirmations and reprints are finished right away. Sales stay
+                    // Cancellations and reprints are confirmed and finished right away. Sales stay
                     // pending until the host calls StartConfirmCurrentOperation,
                     // StartUndoConfirmedTransactions or StartCancelCurrentOperation.
                     if (input.OperationType == OnlinePaymentType.Cancel ||
                         input.AdmSelectedOption == AdministrativeOption.Reprint)
                     {
+                        if (result.ControlCode != null)
+                            OnlinePayment.ConfirmTransaction(new[] { result.ControlCode });
                         OnlinePayment.FinishTransactions(true);
                     }
                 }

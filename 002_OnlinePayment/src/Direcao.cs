@@ -151,10 +151,14 @@ namespace OnlinePayment
             var data = new StringBuilder(4096);
             DadosUltimaTransacao(data);
             var reply = data.ToString();
-            OperationData[OperationResult.NSU] = ExtractInfo(FileIdentifier.Nsu, reply);
-            OperationData[OperationResult.CodigoAutorizacao] = ExtractInfo(FileIdentifier.CodigoAutorizacao, reply);
-            OperationData[OperationResult.Rede] = ExtractInfo(FileIdentifier.Rede, reply);
-            OperationData[OperationResult.BandeiraCartao] = ExtractInfo(FileIdentifier.BandeiraCartao, reply);
+            // Only what the client returned, so TEF falls back where a field is missing.
+            foreach (var (field, key) in new[] { (OperationResult.NSU, FileIdentifier.Nsu), (OperationResult.CodigoAutorizacao, FileIdentifier.CodigoAutorizacao),
+                (OperationResult.Rede, FileIdentifier.Rede), (OperationResult.BandeiraCartao, FileIdentifier.BandeiraCartao) })
+            {
+                var value = ExtractInfo(key, reply);
+                if (value != "")
+                    OperationData[field] = value;
+            }
             var id = ExtractInfo(FileIdentifier.Id, reply);
 
             var receipt = new StringBuilder(8192);

@@ -3,11 +3,11 @@
    ContinuaFuncaoSiTefInterativo, for what a real sale asks and answers from what it is given:
    card checks by the Luhn rule and the expiry date, brand and network from the card number, NSUs
    from a counter kept in the file CliSiTef.nsu, receipts laid out from the sale. Each approved
-   payment stays pending until FinalizaFuncaoSiTefInterativo confirms or undoes it. The journal
-   CliSiTef.jrn notes each function started, with its restrictions, each payment finalized and each
-   cancellation;
-   receipts are kept as CliSiTef.<NSU> for reprints. All files are in the working folder, where
-   Sitef writes CliSiTef.ini. */
+   payment, a cancellation too, stays pending in CliSiTef.pnd until FinalizaFuncaoSiTefInterativo
+   confirms or undoes it. The journal CliSiTef.jrn notes each function started, with its
+   restrictions, each payment finalized and each cancellation confirmed; only a confirmed sale not
+   cancelled can be cancelled. Receipts are kept as CliSiTef.<NSU> for reprints. All files are in
+   the working folder, where Sitef writes CliSiTef.ini. */
 #include <netdb.h>
 #include <time.h>
 #include <unistd.h>
@@ -29,10 +29,6 @@ static struct
     char kind, answer[256], coupon[32], date[16], time[16], card[32], expiry[8], phone[16], carrier[16], wallet[32], number[8], asked[16], message[64], cvv[8];
     struct { int field; char text[2048]; } results[24];
 } op;
-
-/* The pending payments, until confirmed or undone. */
-static struct { char coupon[32], number[8]; long nsu; } pending[64];
-static int pendings;
 
 /* Where the current call hands its command back. */
 static int *out_command, *out_field, *out_min, *out_max;
@@ -90,19 +86,15 @@ static const char *when(void)
 }
 
 /* Approves the function: a new NSU, the payment's number in the coupon, both receipt copies with
-   the lines given, kept for reprints. A payment stays pending until finalized; a cancellation, an
-   administrative function, is final at once. */
+   the lines given, kept for reprints. It stays pending until finalized: a line "NSU cancelled-NSU
+   number coupon" in CliSiTef.pnd, the cancelled NSU 0 but for a cancellation. */
 static void approve(const char *title, const char *lines)
 {
-    int number = 1;
-    for (int i = 0; i < pendings; i++)
-        if (!strcmp(pending[i].coupon, op.coupon)) number++;
-    FILE *f = fopen("CliSiTef.jrn", "r");
-    char line[256], key[64];
+    char key[64];
+    snprintf(key, sizeof key, " %s\n", op.coupon);
+    int number = 1 + lines_with("CliSiTef.pnd", "", key);
     snprintf(key, sizeof key, " cupom=%s ", op.coupon);
-    while (f && fgets(line, sizeof line, f))
-        if (strstr(line, key) && !strncmp(line, "CONFIRMADA", 10)) number++;
-    if (f) fclose(f);
+    number += lines_with("CliSiTef.jrn", "CONFIRMADA", key);
     op.nsu = next_nsu();
     snprintf(op.number, sizeof op.number, "%d", number);
     char receipt[2][1024];
@@ -117,14 +109,10 @@ static void approve(const char *title, const char *lines)
     RESULT(134, "%09ld", 100000000 + op.nsu);
     RESULT(161, "%s", op.number);
     char name[32];
+    FILE *f;
     snprintf(name, sizeof name, "CliSiTef.%06ld", op.nsu);
     if ((f = fopen(name, "w"))) { fprintf(f, "%s\f%s", receipt[0], receipt[1]); fclose(f); }
-    if (op.function != 200 && pendings < 64)
-    {
-        snprintf(pending[pendings].coupon, sizeof pending[0].coupon, "%s", op.coupon);
-        snprintf(pending[pendings].number, sizeof pending[0].number, "%s", op.number);
-        pending[pendings++].nsu = op.nsu;
-    }
+    if ((f = fopen("CliSiTef.pnd", "a"))) { fprintf(f, "%06ld %06d %s %s\n", op.nsu, op.function == 200 ? op.i : 0, op.number, op.coupon); fclose(f); }
 }
 
 static int refusal(void);
@@ -220,15 +208,17 @@ again:
             ASK(30, 515, 8, 8, "Data da transacao (DDMMAAAA)");
             snprintf(op.asked, sizeof op.asked, "%.15s", op.answer);
             ASK(30, 516, 1, 12, "NSU");
-            op.i = atol(op.answer);
-            if (strlen(op.asked) != 8 || op.i < 1 || op.i > last_nsu())
+            /* The SiTef NSU, or the host NSU the receipt gives beside it. */
+            op.i = atol(op.answer) % 100000000;
+            snprintf(text, sizeof text, "nsu=%06d", op.i);
+            op.choice = strlen(op.asked) != 8 || !lines_with("CliSiTef.jrn", "CONFIRMADA", text) ? 25 : lines_with("CliSiTef.jrn", "CANCELADA", text) ? 26 : 0;
+            if (op.choice)
             {
-                ASK(3, 0, 0, 0, "Transacao nao encontrada");
-                return 25;
+                ASK(3, 0, 0, 0, op.choice == 25 ? "Transacao nao encontrada" : "Transacao ja cancelada");
+                return op.choice;
             }
             snprintf(text, sizeof text, "NSU ORIGINAL: %06d DE %.2s/%.2s/%.4s\n", op.i, op.asked, op.asked + 2, op.asked + 4);
             approve("CANCELAMENTO DE VENDA", text);
-            journal("CANCELADA nsu=%06d por nsu=%06ld\n", op.i, op.nsu);
         }
         else if (op.function == 110)
         {
@@ -245,7 +235,7 @@ again:
             {
                 ASK(30, 515, 8, 8, "Data da transacao (DDMMAAAA)");
                 ASK(30, 516, 1, 12, "Forneca o documento a ser re-impresso");
-                op.nsu = atol(op.answer);
+                op.nsu = atol(op.answer) % 100000000;
             }
             ASK(4, 0, 0, 0, "Via a ser reimpressa");
             ASK(21, 0, 0, 0, "1:Via do cliente;2:Via do estabelecimento;3:Ambas;");
@@ -366,12 +356,24 @@ void FinalizaFuncaoSiTefInterativo(int confirm, const char *coupon, const char *
     const char *number = extra ? strstr(extra, "NumeroPagamentoCupom=") : NULL;
     char wanted[8] = "";
     if (number) snprintf(wanted, sizeof wanted, "%.*s", (int)strcspn(number + 21, "};"), number + 21);
-    for (int i = 0; i < pendings; i++)
+    FILE *in = fopen("CliSiTef.pnd", "r"), *out = fopen("CliSiTef.pnd.new", "w");
+    char line[128], kept[32], payment[8];
+    long nsu, cancelled;
+    while (in && fgets(line, sizeof line, in))
     {
-        if (strcmp(pending[i].coupon, coupon) || (*wanted && strcmp(pending[i].number, wanted))) continue;
-        journal("%s cupom=%s pagamento=%s nsu=%06ld\n", confirm ? "CONFIRMADA" : "DESFEITA", pending[i].coupon, pending[i].number, pending[i].nsu);
-        pending[i--] = pending[--pendings];
+        *kept = 0;
+        sscanf(line, "%ld %ld %7s %31[^\n]", &nsu, &cancelled, payment, kept);
+        if (strcmp(kept, coupon) || (*wanted && strcmp(payment, wanted)))
+        {
+            fputs(line, out);
+            continue;
+        }
+        journal("%s cupom=%s pagamento=%s nsu=%06ld\n", confirm ? "CONFIRMADA" : "DESFEITA", kept, payment, nsu);
+        if (confirm && cancelled) journal("CANCELADA nsu=%06ld por nsu=%06ld\n", cancelled, nsu);
     }
+    if (in) fclose(in);
+    fclose(out);
+    rename("CliSiTef.pnd.new", "CliSiTef.pnd");
 }
 
 int VerificaPresencaPinPad(void)

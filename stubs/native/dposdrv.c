@@ -1,9 +1,12 @@
 /* Stand-in for the D-TEF client library (libdposdrv.so), with its server and the pin pad, which
    cannot be had here: the calls Direcao uses. It reads the settings Direcao wrote (dposdrv.ini) and
-   its data (dposdrv.dat: the card in the pin pad, the PBM networks, authorizations and medicines)
-   from the folder it was loaded from, and keeps there its NSU counter (dposdrv.nsu), its journal
-   (dposdrv.jrn) and each transaction's receipts (dposdrv.<control>). It shows no screens: each
-   transaction answers from its input and that data; a sale stays pending until confirmed or undone. */
+   its data (dposdrv.dat: the card in the pin pad, what the operator types for a recharge, the PBM
+   networks, authorizations and medicines) from the folder it was loaded from, and keeps there its
+   NSU counter (dposdrv.nsu), its journal (dposdrv.jrn, which also tells what became of each sale),
+   the data of the last transaction (dposdrv.ult) and each transaction's receipts
+   (dposdrv.<control>). It shows no screens: each transaction answers from its input and that data;
+   a sale stays pending until confirmed or undone, and only a confirmed one not cancelled can be
+   cancelled. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <stdarg.h>
@@ -12,13 +15,11 @@
 
 #define MEDICINE 142
 
-static char folder[4096], company[16], terminal[16], last_error[256], last_data[4096], last_pbm[16];
+static char folder[4096], company[16], terminal[16], last_error[256];
 static int ready;
 static long pending[64], pendings;
 static struct { long control; char coupon[32], network[8], authorization[32]; } queries[64];
 static int query_count;
-static struct { long control; char status; } sales[64];
-static int sale_count;
 
 static const char *in_folder(const char *name)
 {
@@ -40,6 +41,16 @@ static void journal(const char *what, long control)
 {
     FILE *f = fopen(in_folder("dposdrv.jrn"), "a");
     if (f) { fprintf(f, "%s controle=%06ld\n", what, control); fclose(f); }
+}
+
+/* Keeps the data of the last transaction for DadosUltimaTransacao and the reprint. */
+static void last_transaction(const char *format, ...)
+{
+    va_list args;
+    FILE *f = fopen(in_folder("dposdrv.ult"), "w");
+    va_start(args, format);
+    if (f) { vfprintf(f, format, args); fclose(f); }
+    va_end(args);
 }
 
 static long next_control(void)
@@ -121,7 +132,7 @@ static int card_sale(const char *kind, const char *value, const char *coupon, ch
             i ? "" : "D-TEF ", kind, company, terminal, card + strlen(card) - 4, code, cents / 100, cents % 100,
             installments > 1 ? " PARCELADO" : "", coupon, now(), nsu, number);
     save_receipt(number, lines[0], lines[1]);
-    snprintf(last_data, sizeof last_data, "000-000 = CRT\r\n001-000 = %06ld\r\n002-000 = %s\r\n003-000 = %ld\r\n009-000 = 0\r\n010-000 = %s\r\n012-000 = %09ld\r\n"
+    last_transaction("000-000 = CRT\r\n001-000 = %06ld\r\n002-000 = %s\r\n003-000 = %ld\r\n009-000 = 0\r\n010-000 = %s\r\n012-000 = %09ld\r\n"
         "013-000 = %06ld\r\n017-000 = %d\r\n018-000 = %d\r\n040-000 = %s\r\n999-999 = 0\r\n",
         number, coupon, cents, network, nsu, (nsu * 7919 + cents) % 1000000, form, installments, code);
     if (pendings < 64) pending[pendings++] = number;
@@ -151,28 +162,34 @@ int TransacaoCartaoPrivateLabelCompleta(const char *value, const char *coupon, c
     return card_sale("PRIVATE LABEL", value, coupon, control, atoi(type), atoi(installments));
 }
 
+/* The carrier, phone and amount are what the operator types on the client's screens: the data
+   file's RECARGA line. */
 int TransacaoCelular(const char *value, const char *coupon, char *control)
 {
-    return card_sale("RECARGA DE CELULAR", value, coupon, control, 1, 1);
+    char line[512], carrier[16], phone[16], cents[16], kind[64];
+    FILE *f = NULL;
+    char *typed = data_line("RECARGA ", line, sizeof line, &f);
+    if (f) fclose(f);
+    if (!typed || sscanf(typed, "%15s %15s %15s", carrier, phone, cents) != 3) return fail(3, "Nenhuma recarga informada");
+    snprintf(kind, sizeof kind, "RECARGA DE CELULAR %s %s", carrier, phone);
+    return card_sale(kind, cents, coupon, control, 1, 1);
 }
 
 /* control holds the NSU of the payment to cancel and takes the cancellation's control. */
 int TransacaoCancelamentoPagamento(char *control)
 {
-    char name[32], *kept;
+    char key[32];
     long original = atol(control) - 100000000, number;
     if (!ready) return fail(2, "D-TEF não inicializado");
-    snprintf(name, sizeof name, "dposdrv.%06ld", original);
-    kept = ini_load(in_folder(name));
-    int found = *kept != 0;
-    free(kept);
-    if (original <= 0 || !found) return fail(25, "Transação %s não encontrada", control);
+    snprintf(key, sizeof key, "controle=%06ld\n", original);
+    if (!lines_with(in_folder("dposdrv.jrn"), "CONFIRMADA", key)) return fail(25, "Transação %s não encontrada", control);
+    if (lines_with(in_folder("dposdrv.jrn"), "CANCELADA", key)) return fail(28, "Transação %s já cancelada", control);
     number = next_control();
     char receipt[512];
     snprintf(receipt, sizeof receipt, "CANCELAMENTO\nEMPRESA: %s TERMINAL: %s\nNSU CANCELADO: %09ld\n%s\nNSU: %09ld  CONTROLE: %06ld\n",
         company, terminal, 100000000 + original, now(), 100000000 + number, number);
     save_receipt(number, receipt, receipt);
-    snprintf(last_data, sizeof last_data, "000-000 = CNC\r\n001-000 = %06ld\r\n009-000 = 0\r\n012-000 = %09ld\r\n025-000 = %09ld\r\n999-999 = 0\r\n",
+    last_transaction("000-000 = CNC\r\n001-000 = %06ld\r\n009-000 = 0\r\n012-000 = %09ld\r\n025-000 = %09ld\r\n999-999 = 0\r\n",
         number, 100000000 + number, 100000000 + original);
     journal("CANCELADA", original);
     sprintf(control, "%06ld", number);
@@ -182,7 +199,10 @@ int TransacaoCancelamentoPagamento(char *control)
 int TransacaoReimpressaoCupom(void)
 {
     if (!ready) return fail(2, "D-TEF não inicializado");
-    return *last_data ? 0 : fail(6, "Nenhuma transação para reimprimir");
+    char *kept = ini_load(in_folder("dposdrv.ult"));
+    int none = !*kept;
+    free(kept);
+    return none ? fail(6, "Nenhuma transação para reimprimir") : 0;
 }
 
 static int finish(const char *control, const char *what)
@@ -214,7 +234,13 @@ int ObtemComprovanteTransacao(const char *control, char *receipt, char *reduced)
     return 0;
 }
 
-int DadosUltimaTransacao(char *data) { strcpy(data, last_data); return 0; }
+int DadosUltimaTransacao(char *data)
+{
+    char *kept = ini_load(in_folder("dposdrv.ult"));
+    strcpy(data, kept);
+    free(kept);
+    return 0;
+}
 int ObtemUltimoErro(char *error) { strcpy(error, last_error); return 0; }
 
 int ConsultaParametrosPBM(const char *coupon, char *count, char *networks, char *message)
@@ -249,6 +275,7 @@ static int authorization(const char *network, const char *number, char *record39
     *medicines = 0;
     while ((found = data_line("", line, sizeof line, &f)))
     {
+        if (matched && strncmp(found, "MEDICAMENTO ", 12)) break;
         if (!strncmp(found, "AUTORIZACAO ", 12))
             matched = sscanf(found + 12, "%7s %31s %31s %63s", net, auth, card, crm) == 4 && !strcmp(net, network) && atol(auth) == atol(number);
         else if (matched && !strncmp(found, "MEDICAMENTO ", 12))
@@ -256,7 +283,6 @@ static int authorization(const char *network, const char *number, char *record39
             strncat(medicines, found + 12, MEDICINE);
             (*count)++;
         }
-        if (matched && *count && strncmp(found, "MEDICAMENTO ", 12)) break;
     }
     if (f) fclose(f);
     return *count > 0;
@@ -353,28 +379,27 @@ int TransacaoVendaPBM(char *total, const char *coupon, const char *network, cons
     sprintf(control, "%06ld", number_sale);
     sprintf(network_control, "%09ld", 300000000 + number_sale);
     sprintf(message, "Venda PBM aprovada");
-    snprintf(last_pbm, sizeof last_pbm, "%06ld", number_sale);
-    if (sale_count < 64) { sales[sale_count].control = number_sale; sales[sale_count++].status = 'P'; }
+    journal("PBM VENDA", number_sale);
     return 0;
 }
 
-/* The PBM sale with that control, moved from one of the statuses in from to status to. */
-static int pbm_status(const char *control, const char *from, char to, const char *what)
+/* Journals what of the PBM sale with that control, as the journal tells it: sold and not
+   cancelled, and not confirmed either unless confirmed_too. */
+static int pbm_status(const char *control, int confirmed_too, const char *what)
 {
-    for (int i = 0; i < sale_count; i++)
-        if (sales[i].control == atol(control) && strchr(from, sales[i].status))
-        {
-            sales[i].status = to;
-            journal(what, sales[i].control);
-            return 0;
-        }
-    return fail(26, "Venda PBM %s não encontrada", control);
+    char key[32];
+    const char *jrn = in_folder("dposdrv.jrn");
+    snprintf(key, sizeof key, "controle=%06ld\n", atol(control));
+    if (!lines_with(jrn, "PBM VENDA", key) || lines_with(jrn, "PBM CANCELADA", key) || (!confirmed_too && lines_with(jrn, "PBM CONFIRMADA", key)))
+        return fail(26, "Venda PBM %s não encontrada", control);
+    journal(what, atol(control));
+    return 0;
 }
 
-int ConfirmaVendaPBM(const char *control) { return pbm_status(control, "P", 'C', "PBM CONFIRMADA"); }
-int TransacaoCancelamentoVendaPBM(const char *control) { return pbm_status(control, "PC", 'X', "PBM CANCELADA"); }
+int ConfirmaVendaPBM(const char *control) { return pbm_status(control, 0, "PBM CONFIRMADA"); }
+int TransacaoCancelamentoVendaPBM(const char *control) { return pbm_status(control, 1, "PBM CANCELADA"); }
 
 int TransacaoReimpressaoVendaPBM(void)
 {
-    return *last_pbm ? 0 : fail(27, "Nenhuma venda PBM para reimprimir");
+    return lines_with(in_folder("dposdrv.jrn"), "PBM VENDA", "") ? 0 : fail(27, "Nenhuma venda PBM para reimprimir");
 }

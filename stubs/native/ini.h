@@ -1,5 +1,6 @@
-/* INI files as the Windows profile calls keep them, for the C stand-ins: sections in brackets,
-   key=value lines, keys matched without regard to case. A '\' in a path is a folder separator. */
+/* The files of the C stand-ins: INI files as the Windows profile calls keep them, sections in
+   brackets, key=value lines, keys matched without regard to case (a '\' in a path is a folder
+   separator); journals searched by line. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -21,6 +22,18 @@ static char *ini_load(const char *path)
     char *text = calloc(size + 1, 1);
     if (f) { size = fread(text, 1, size, f); text[size] = 0; fclose(f); }
     return text;
+}
+
+/* How many lines of the file start with what and hold key. */
+__attribute__((unused)) static int lines_with(const char *file, const char *what, const char *key)
+{
+    FILE *f = fopen(file, "r");
+    char line[512];
+    int n = 0;
+    while (f && fgets(line, sizeof line, f))
+        n += !strncmp(line, what, strlen(what)) && strstr(line, key);
+    if (f) fclose(f);
+    return n;
 }
 
 /* Whether line (up to its end) is "[section]" or "key=...". */
