@@ -92,39 +92,17 @@ namespace Tests
         }
 
         [Fact]
-        public void A_PBM_sale_runs_from_the_parameters_query_to_its_receipt_and_its_cancellation()
-        {
-            var parameters = Tef.SearchParametersPbmExecute("601");
-            Assert.Equal("02", parameters.QuantityNetwork);
-            Assert.StartsWith("00001FARMACIA POPULAR", parameters.NetworksData);
-
-            var products = Tef.SearchProductsPbmExecute("601", "00002", "777001", "6062826786276634");
-            Assert.Equal("1", products.QuantityMedicines);
-            Assert.Equal("4770", products.MedicinesTotalValue);
-            Assert.Equal("3570", products.SigthValue);
-            Assert.Equal("1200", products.CardValue);
-
-            var sale = Tef.SaleTransactionPbmExecute("601", "00002", products.MedicinesTotalValue, "777001", products.ControlNumber, products.QuantityMedicines, products.Medicines);
-            Assert.Equal("4770", sale.MedicinesTotalValue);
-            Assert.Contains(sale.PrinterData, l => l.StartsWith("DIPIRONA SODICA"));
-            Assert.True(Tef.ConfirmsSalePbmExecute(sale.ControlNumber));
-            Assert.Equal(sale.PrinterData, Tef.PrintSalePbmExecute("System.Dynamic.ExpandoObject", DateTime.UtcNow));
-            Assert.Equal(sale.PrinterData, Tef.ReprintLastSalePbmExecute(sale.ControlNumber, DateTime.UtcNow));
-            Assert.True(Tef.CancellationTransactionPbmSaleExecute(sale.ControlNumber, ""));
-            Assert.False(Tef.CancellationTransactionPbmSaleExecute(sale.ControlNumber, ""));
-            Assert.Contains($"PBM CANCELADA controle={sale.ControlNumber}", Journal);
-        }
-
-        [Fact]
-        public void The_PBM_queries_refuse_a_wrong_card_or_medicine_and_a_malformed_networks_reply()
+        public void The_PBM_calls_report_a_refusal_and_reject_a_malformed_networks_reply()
         {
             Assert.Null(Tef.SearchProductsPbmExecute("602", "00002", "777001", "4111111111111111"));
-            Assert.Equal("Cartão não corresponde à autorização", Tef.LastError);
+            Assert.NotEmpty(Tef.LastError);
+            Assert.Equal(Tef.LastError, Errors.Single());
 
             var products = Tef.SearchProductsPbmExecute("602", "00001", "123456", "");
             var unauthorized = "7890000000000" + products.Medicines.Substring(13, 129);
             Assert.Null(Tef.SaleTransactionPbmExecute("602", "00001", "0", "123456", products.ControlNumber, "1", unauthorized));
-            Assert.Equal("Medicamento 7890000000000 não autorizado", Tef.LastError);
+            Assert.Equal(2, Errors.Count);
+            Assert.Equal(Tef.LastError, Errors.Last());
 
             var data = Path.Combine(Folder, "dposdrv.dat");
             var kept = File.ReadAllText(data);

@@ -120,6 +120,7 @@ namespace Tests
             await Start();
             var coupon = await Run(Tef.StartDigitalWallet, Sale(25m), "1");
             Assert.Contains("PIX", ((ShowQrCodeEventArgs)Received("showQrCodeEvent")[0]).qrCode);
+            Assert.Equal("", ((ShowQrCodeEventArgs)Received("showQrCodeEvent").Last()).qrCode);
             Assert.Equal(("PIX", "00001", "2500"), (coupon.NomeCarteiraDigital, coupon.IDCarteiraDigital, coupon.ValorAprovadoComDesctoCarteiraDigital));
         }
 
@@ -138,6 +139,7 @@ namespace Tests
             await Start();
             var coupon = await Run(Tef.StartPrePaidCharge, None, "2", "21987654321", "15");
             Assert.Contains("OPERADORA: Oi", coupon.CouponFirstPage);
+            Assert.Contains("CELULAR: 21987654321", coupon.CouponFirstPage);
             Assert.Contains("Confirma a recarga de R$ 15,00", ((ConfirmInfoEventArgs)Received("confirmInformationEvent").Single()).Message);
         }
 
@@ -187,6 +189,7 @@ namespace Tests
             await Start();
             Assert.Contains(Received("displayErrorEvent"), e => ((DisplayErrorEventArgs)e).Message.Contains($"NSU: {coupon.ControlCode}"));
             Assert.Contains($"CONFIRMADA cupom={Nsu(coupon)}", SitefTests.Journal);
+            Assert.Empty(SitefTests.RestorePoints);
         }
 
         [Fact]
@@ -222,7 +225,8 @@ namespace Tests
         public async Task ConfiguraCNPJEstabelecimento_and_BuscaCertificado_reach_the_SiTef_provider()
         {
             await Start();
-            Assert.True((bool)await Tef.ConfiguraCNPJEstabelecimento(Input(("cnpjEstabelecimento", "11222333000181"))));
+            await Tef.ConfiguraCNPJEstabelecimento(Input(("cnpjEstabelecimento", "11222333000181")));
+            Assert.Equal("11222333000181", ((TEF)Tef.ConfiguraCNPJEstabelecimento.Target).OnlinePayment.CnpjLoja);
             var path = Path.GetTempFileName();
             Assert.False((bool)await Tef.BuscaCertificado(Input(("url", "http://127.0.0.1:9/cert.pem"), ("pathCertificado", path))));
             var served = Path.Combine(DirecaoTests.Folder, "dposdrv.dat");

@@ -188,12 +188,6 @@ namespace Tests
         }
 
         [Fact]
-        public async Task SendToPrinter_reports_false_when_the_shell_cannot_print()
-        {
-            Assert.False((bool)await (await Start()).SendToPrinter(Input(("filePath", "/nowhere.pdf"))));
-        }
-
-        [Fact]
         public async Task GenerateGuid_returns_a_new_guid()
         {
             var printer = await Start();

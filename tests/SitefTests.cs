@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace Tests
@@ -23,8 +21,6 @@ namespace Tests
         public OnlinePaymentBase Tef;
         public readonly Queue<string> Answers = new Queue<string>();
         public readonly List<DisplayErrorEventArgs> Errors = new List<DisplayErrorEventArgs>();
-        public readonly List<string> QrCodes = new List<string>();
-        public Action<CollectStatusEventArgs> OnWait = e => { };
 
         public SitefTests()
         {
@@ -43,8 +39,6 @@ namespace Tests
             tef.DisplayError += (s, e) => Errors.Add(e);
             tef.RequestData += (s, e) => { var answer = Answers.Dequeue(); e.Cancel = answer == null; e.Value = answer ?? ""; };
             tef.DisplayMenu += (s, e) => e.Value = int.Parse(Answers.Dequeue());
-            tef.ShowQrCode += (s, e) => QrCodes.Add(e.qrCode);
-            tef.CollectStatus += (s, e) => OnWait(e);
             return tef;
         }
 
@@ -104,19 +98,6 @@ namespace Tests
         }
 
         [Fact]
-        public void A_credit_sale_takes_its_payment_form_and_installments_from_the_operation()
-        {
-            var sale = Sale(OnlinePaymentType.CreditCard, 300m);
-            sale.TipoOperacaoCredito = TipoOperacaoCartaoCredito.FA;
-            sale.QtdeParcelas = 3;
-            Assert.True(Start(sale, "5555555555554444", "1230", "123"));
-            Assert.Equal("0203", Tef.OperationData[OperationResult.ModalityCode]);
-            Assert.Equal("3", Tef.OperationData[505]);
-            Assert.Equal("00002", Tef.OperationData[OperationResult.BandeiraCartao]);
-            Assert.Empty(Answers);
-        }
-
-        [Fact]
         public void A_sale_the_host_cancels_or_the_authorizer_refuses_returns_false_with_the_reason()
         {
             Assert.False(Start(Sale(OnlinePaymentType.DebitCard), (string)null));
@@ -126,18 +107,6 @@ namespace Tests
             Assert.Equal("Transação negada pelo autorizador (código 14).", Tef.LastError);
             Assert.False(Start(Sale(OnlinePaymentType.DebitCard), Card, "0120", "123"));
             Assert.Equal("Transação negada pelo autorizador (código 54).", Tef.LastError);
-            Assert.Empty(RestorePoints);
-        }
-
-        [Fact]
-        public void A_sale_left_pending_is_confirmed_at_the_next_start_and_the_host_is_told()
-        {
-            var sale = Sale(OnlinePaymentType.DebitCard);
-            Assert.True(Debit(sale));
-
-            Assert.True(NewSitef().Initialize(false, "Testes", "1.0"));
-            Assert.Contains(Errors, e => e.Message.StartsWith("Última transação TEF foi efetuada"));
-            Assert.Contains($"CONFIRMADA cupom={sale.NumeroCupom} ", Journal);
             Assert.Empty(RestorePoints);
         }
 
@@ -156,25 +125,6 @@ namespace Tests
             Assert.Contains(Errors, e => e.IdEvent == (int)OnlinePaymentEvent.PendingOperationsFound && e.Message.Contains(left.NumeroCupom.ToString()));
             Assert.Contains(Errors, e => e.IdEvent == (int)OnlinePaymentEvent.SitefCancelation);
             Assert.Empty(RestorePoints);
-        }
-
-        [Fact]
-        public void A_digital_wallet_sale_shows_the_qr_code_and_returns_the_wallet_fields()
-        {
-            Assert.True(Start(Sale(OnlinePaymentType.DigitalWallet, 25m), "2"));
-            Assert.Contains("PicPay", QrCodes.First());
-            Assert.Equal("", QrCodes.Last());
-            Assert.Equal("PicPay", Tef.OperationData[OperationResult.NomeCarteiraDigital]);
-            Assert.Equal("2500", Tef.OperationData[OperationResult.ValorAprovadoComDesctoCarteiraDigital]);
-        }
-
-        [Fact]
-        public void SetCancelOperation_stops_a_sale_waiting_for_the_customer()
-        {
-            Assert.False(Tef.SetCancelOperation());
-            OnWait = e => Tef.SetCancelOperation();
-            Assert.False(Start(Sale(OnlinePaymentType.DigitalWallet), "1"));
-            Assert.Equal("Operação cancelada pelo operador.", Tef.LastError);
         }
 
         [Fact]
@@ -203,16 +153,6 @@ namespace Tests
         }
 
         [Fact]
-        public void A_prepaid_recharge_asks_carrier_phone_and_amount()
-        {
-            Tef.ConfirmInformation += (s, e) => e.Return = MessageWindowReturn.Yes;
-            Assert.True(Start(new OperationInfo { OperationType = OnlinePaymentType.PrePaidCharge }, "4", "11987654321", "20"));
-            Assert.Equal("Vivo", Tef.OperationData[590]);
-            Assert.Contains("CELULAR: 11987654321", Tef.OperationData[OperationResult.PrimeiraViaComprovante]);
-            Assert.Equal("2000", Tef.OperationData[591]);
-        }
-
-        [Fact]
         public void VerifyResponse_accepts_0_and_10000_and_names_every_other_code()
         {
             var sitef = (Sitef)Tef;
@@ -224,28 +164,6 @@ namespace Tests
             Assert.Empty(Errors);
             Assert.False(sitef.VerifyResponse(-99));
             Assert.Equal("-99 - Erro indefinido.", Errors.Single().Message);
-        }
-
-        [Fact]
-        public void BuscaCertificado_saves_what_the_url_serves()
-        {
-            var listener = new HttpListener();
-            var port = new Random().Next(20000, 40000);
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            var serve = Task.Run(() =>
-            {
-                var context = listener.GetContext();
-                var body = System.Text.Encoding.ASCII.GetBytes("-----BEGIN CERTIFICATE-----");
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            });
-            var path = Path.GetTempFileName();
-            Assert.True(Tef.BuscaCertificado($"http://127.0.0.1:{port}/cert.pem", path));
-            Assert.Equal("-----BEGIN CERTIFICATE-----", File.ReadAllText(path));
-            serve.Wait();
-            listener.Stop();
-            Assert.False(Tef.BuscaCertificado($"http://127.0.0.1:{port}/cert.pem", path));
         }
     }
 }

@@ -182,13 +182,7 @@ namespace OnlinePayment
 
         public override bool UndoTransaction(string[] documents)
         {
-            foreach (var nsu in documents.Select(d => d.Right(":")).Where(_pending.ContainsKey).ToList())
-            {
-                if (Failed(DesfazCartao(_pending[nsu].Control)))
-                    return false;
-                _pending.Remove(nsu);
-            }
-            return true;
+            return Settle(documents.Select(d => d.Right(":")).Where(_pending.ContainsKey), DesfazCartao);
         }
 
         /// <summary>
@@ -196,20 +190,23 @@ namespace OnlinePayment
         /// </summary>
         public override bool FinishTransactions(bool clearRestorePoint = true)
         {
-            foreach (var nsu in _pending.Where(p => p.Value.Confirm).Select(p => p.Key).ToList())
-            {
-                if (Failed(ConfirmaCartao(_pending[nsu].Control)))
-                    return false;
-                _pending.Remove(nsu);
-            }
-            return CancelAllPendingOperations() && !Failed(FinalizaTransacao());
+            return Settle(_pending.Where(p => p.Value.Confirm).Select(p => p.Key), ConfirmaCartao) && CancelAllPendingOperations() && !Failed(FinalizaTransacao());
         }
 
         public override bool CancelAllPendingOperations()
         {
-            foreach (var nsu in _pending.Keys.ToList())
+            return Settle(_pending.Keys, DesfazCartao);
+        }
+
+        /// <summary>
+        /// Hands each pending transaction of these NSUs to the client call, confirm or undo, and
+        /// drops it; stops at the first the client refuses.
+        /// </summary>
+        private bool Settle(IEnumerable<string> nsus, Func<string, int> call)
+        {
+            foreach (var nsu in nsus.ToList())
             {
-                if (Failed(DesfazCartao(_pending[nsu].Control)))
+                if (Failed(call(_pending[nsu].Control)))
                     return false;
                 _pending.Remove(nsu);
             }

@@ -47,18 +47,6 @@ static void emit(int command, int field, int min, int max, const char *text)
     case __LINE__: if (op.next == -1) return CANCELLED; if (op.next == 1) { op.step = 0; goto again; } } while (0)
 #define RESULT(f, ...) do { op.results[op.count].field = f; snprintf(op.results[op.count++].text, sizeof op.results[0].text, __VA_ARGS__); } while (0)
 
-static long next_nsu(void)
-{
-    FILE *f = fopen("CliSiTef.nsu", "r+");
-    long nsu = 0;
-    if (!f) f = fopen("CliSiTef.nsu", "w+");
-    if (fscanf(f, "%ld", &nsu) != 1) nsu = 0;
-    rewind(f);
-    fprintf(f, "%06ld\n", ++nsu);
-    fclose(f);
-    return nsu;
-}
-
 static long last_nsu(void)
 {
     FILE *f = fopen("CliSiTef.nsu", "r");
@@ -95,7 +83,7 @@ static void approve(const char *title, const char *lines)
     int number = 1 + lines_with("CliSiTef.pnd", "", key);
     snprintf(key, sizeof key, " cupom=%s ", op.coupon);
     number += lines_with("CliSiTef.jrn", "CONFIRMADA", key);
-    op.nsu = next_nsu();
+    op.nsu = next_number("CliSiTef.nsu");
     snprintf(op.number, sizeof op.number, "%d", number);
     char receipt[2][1024];
     const char *via[2] = { "VIA CLIENTE", "VIA ESTABELECIMENTO" };
@@ -111,7 +99,7 @@ static void approve(const char *title, const char *lines)
     char name[32];
     FILE *f;
     snprintf(name, sizeof name, "CliSiTef.%06ld", op.nsu);
-    if ((f = fopen(name, "w"))) { fprintf(f, "%s\f%s", receipt[0], receipt[1]); fclose(f); }
+    receipt_save(name, receipt[0], receipt[1]);
     if ((f = fopen("CliSiTef.pnd", "a"))) { fprintf(f, "%06ld %06d %s %s\n", op.nsu, op.function == 200 ? op.i : 0, op.number, op.coupon); fclose(f); }
 }
 
@@ -241,14 +229,12 @@ again:
             ASK(21, 0, 0, 0, "1:Via do cliente;2:Via do estabelecimento;3:Ambas;");
             op.choice = atoi(op.answer);
             snprintf(text, sizeof text, "CliSiTef.%06ld", op.nsu);
-            char *kept = ini_load(text), *second = strchr(kept, '\f');
-            if (!second)
+            char *second, *kept = receipt_load(text, &second);
+            if (!kept)
             {
-                free(kept);
                 ASK(3, 0, 0, 0, "Comprovante nao encontrado");
                 return 25;
             }
-            *second++ = 0;
             if (op.choice != 2) RESULT(121, "REIMPRESSAO\n%s", kept);
             if (op.choice != 1) RESULT(122, "REIMPRESSAO\n%s", second);
             RESULT(133, "%06ld", op.nsu);

@@ -55,14 +55,7 @@ static void last_transaction(const char *format, ...)
 
 static long next_control(void)
 {
-    long control = 0;
-    FILE *f = fopen(in_folder("dposdrv.nsu"), "r+");
-    if (!f) f = fopen(in_folder("dposdrv.nsu"), "w+");
-    if (fscanf(f, "%ld", &control) != 1) control = 0;
-    rewind(f);
-    fprintf(f, "%06ld\n", ++control);
-    fclose(f);
-    return control;
+    return next_number(in_folder("dposdrv.nsu"));
 }
 
 /* The first line of dposdrv.dat that starts with key, after it; NULL when none. */
@@ -79,12 +72,12 @@ static char *data_line(const char *key, char *line, size_t size, FILE **f)
     return NULL;
 }
 
-static void save_receipt(long control, const char *full, const char *reduced)
+/* Where the receipts of a transaction are kept. */
+static const char *receipt_file(long control)
 {
     char name[32];
     snprintf(name, sizeof name, "dposdrv.%06ld", control);
-    FILE *f = fopen(in_folder(name), "w");
-    if (f) { fprintf(f, "%s\f%s", full, reduced); fclose(f); }
+    return in_folder(name);
 }
 
 static const char *now(void)
@@ -131,7 +124,7 @@ static int card_sale(const char *kind, const char *value, const char *coupon, ch
         snprintf(lines[i], sizeof lines[i], "%s%s\nEMPRESA: %s TERMINAL: %s\nCARTAO: ************%s BANDEIRA: %s\nVALOR: R$ %ld,%02ld%s\nCUPOM: %s  %s\nNSU: %09ld  CONTROLE: %06ld\n",
             i ? "" : "D-TEF ", kind, company, terminal, card + strlen(card) - 4, code, cents / 100, cents % 100,
             installments > 1 ? " PARCELADO" : "", coupon, now(), nsu, number);
-    save_receipt(number, lines[0], lines[1]);
+    receipt_save(receipt_file(number), lines[0], lines[1]);
     last_transaction("000-000 = CRT\r\n001-000 = %06ld\r\n002-000 = %s\r\n003-000 = %ld\r\n009-000 = 0\r\n010-000 = %s\r\n012-000 = %09ld\r\n"
         "013-000 = %06ld\r\n017-000 = %d\r\n018-000 = %d\r\n040-000 = %s\r\n999-999 = 0\r\n",
         number, coupon, cents, network, nsu, (nsu * 7919 + cents) % 1000000, form, installments, code);
@@ -188,7 +181,7 @@ int TransacaoCancelamentoPagamento(char *control)
     char receipt[512];
     snprintf(receipt, sizeof receipt, "CANCELAMENTO\nEMPRESA: %s TERMINAL: %s\nNSU CANCELADO: %09ld\n%s\nNSU: %09ld  CONTROLE: %06ld\n",
         company, terminal, 100000000 + original, now(), 100000000 + number, number);
-    save_receipt(number, receipt, receipt);
+    receipt_save(receipt_file(number), receipt, receipt);
     last_transaction("000-000 = CNC\r\n001-000 = %06ld\r\n009-000 = 0\r\n012-000 = %09ld\r\n025-000 = %09ld\r\n999-999 = 0\r\n",
         number, 100000000 + number, 100000000 + original);
     journal("CANCELADA", original);
@@ -223,11 +216,8 @@ int FinalizaTransacao(void) { return 0; }
 
 int ObtemComprovanteTransacao(const char *control, char *receipt, char *reduced)
 {
-    char name[32];
-    snprintf(name, sizeof name, "dposdrv.%06ld", atol(control));
-    char *kept = ini_load(in_folder(name)), *second = strchr(kept, '\f');
-    if (!second) { free(kept); return fail(6, "Comprovante %s não encontrado", control); }
-    *second++ = 0;
+    char *second, *kept = receipt_load(receipt_file(atol(control)), &second);
+    if (!kept) return fail(6, "Comprovante %s não encontrado", control);
     strcpy(receipt, kept);
     strcpy(reduced, second);
     free(kept);
@@ -372,7 +362,7 @@ int TransacaoVendaPBM(char *total, const char *coupon, const char *network, cons
     }
     snprintf(line, sizeof line, "TOTAL: R$ %ld,%02ld\nA PAGAR: R$ %ld,%02ld\nCONTROLE: %06ld", sum / 100, sum % 100, paid / 100, paid % 100, number_sale);
     strcat(receipt, line);
-    save_receipt(number_sale, receipt, receipt);
+    receipt_save(receipt_file(number_sale), receipt, receipt);
     sprintf(total, "%ld", sum);
     sprintf(count, "%d", sold);
     *reserved = 0;

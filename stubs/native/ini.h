@@ -1,6 +1,6 @@
 /* The files of the C stand-ins: INI files as the Windows profile calls keep them, sections in
    brackets, key=value lines, keys matched without regard to case (a '\' in a path is a folder
-   separator); journals searched by line. */
+   separator); journals searched by line, counters and receipts. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -34,6 +34,36 @@ __attribute__((unused)) static int lines_with(const char *file, const char *what
         n += !strncmp(line, what, strlen(what)) && strstr(line, key);
     if (f) fclose(f);
     return n;
+}
+
+/* The next number of the counter kept in the file, which it writes back. */
+__attribute__((unused)) static long next_number(const char *path)
+{
+    FILE *f = fopen(path, "r+");
+    long number = 0;
+    if (!f) f = fopen(path, "w+");
+    if (fscanf(f, "%ld", &number) != 1) number = 0;
+    rewind(f);
+    fprintf(f, "%06ld\n", ++number);
+    fclose(f);
+    return number;
+}
+
+/* A receipt's two copies, kept in one file apart by a form feed. */
+__attribute__((unused)) static void receipt_save(const char *path, const char *first, const char *second)
+{
+    FILE *f = fopen(path, "w");
+    if (f) { fprintf(f, "%s\f%s", first, second); fclose(f); }
+}
+
+/* The first copy of the receipt kept in the file, for the caller to free, and the second in
+   *second; NULL when there is none. */
+__attribute__((unused)) static char *receipt_load(const char *path, char **second)
+{
+    char *kept = ini_load(path);
+    if ((*second = strchr(kept, '\f'))) { *(*second)++ = 0; return kept; }
+    free(kept);
+    return NULL;
 }
 
 /* Whether line (up to its end) is "[section]" or "key=...". */
