@@ -260,15 +260,15 @@ namespace Tests
         [Fact]
         public void ThreadExtBase_runs_queued_actions_in_order_and_reports_a_failing_one()
         {
-            using (var thread = new ThreadExtBase())
-            {
-                var done = new List<int>();
-                var tasks = Enumerable.Range(1, 5).Select(i => (Task<bool>)thread.ExecuteAsync(() => done.Add(i))).ToList();
-                var failing = (Task<bool>)thread.ExecuteAsync(() => throw new InvalidOperationException());
-                Assert.True(tasks.All(t => t.Result));
-                Assert.False(failing.Result);
-                Assert.Equal(new[] { 1, 2, 3, 4, 5 }, done);
-            }
+            var thread = new ThreadExtBase();
+            var done = new List<int>();
+            var tasks = Enumerable.Range(1, 5).Select(i => (Task<bool>)thread.ExecuteAsync(() => { System.Threading.Thread.Sleep(20); done.Add(i); })).ToList();
+            var failing = (Task<bool>)thread.ExecuteAsync(() => throw new InvalidOperationException());
+            // Disposing it runs what was queued before.
+            thread.Dispose();
+            Assert.True(tasks.All(t => t.IsCompleted && t.Result));
+            Assert.False(failing.Result);
+            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, done);
         }
     }
 }

@@ -64,6 +64,10 @@ namespace Tests
         {
             Assert.False(NewSitef("").Initialize(false, "Testes", "1.0"));
             Assert.Contains("\"Terminal\"", Errors.Last().Message);
+            var noPort = (Sitef)NewSitef();
+            noPort.PinPadPort = "";
+            Assert.False(noPort.Initialize(false, "Testes", "1.0"));
+            Assert.Equal("A configuração da \"Porta do Pin Pad\" para iniciar o TEF não foi feita.\n\n", Errors.Last().Message);
 
             Assert.True(Tef.Initialize(false, "Testes", "1.0"));
             Assert.True(Tef.Initialized);
@@ -95,6 +99,10 @@ namespace Tests
             Assert.True(Tef.FinishTransactions());
             Assert.Contains($"CONFIRMADA cupom={sale.NumeroCupom} pagamento=1 nsu={data[OperationResult.NSU]}", Journal);
             Assert.Empty(RestorePoints);
+
+            // An amount of a thousand or more goes without a group separator.
+            Assert.True(Debit(Sale(OnlinePaymentType.DebitCard, 1234.5m)));
+            Assert.Contains("VALOR: R$ 1234,50", Tef.OperationData[OperationResult.SegundaViaComprovante]);
         }
 
         [Fact]

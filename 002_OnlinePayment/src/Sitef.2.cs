@@ -382,9 +382,9 @@ namespace OnlinePayment
             displayMessage.Title = "TEF";
             displayMessage.Message = "Configurando SiTef. Aguarde...";
             OnDisplayMessage(this, displayMessage);
-            // lastServer comes from the filtered list in its own order, not the key order the loop
-            // below uses. hasmore turns false when the loop reaches that entry.
-            var lastServer = listservers.LastOrDefault();
+            // lastServer is the last of the filtered list in the key order the loop below uses.
+            // hasmore turns false when the loop reaches that entry.
+            var lastServer = listservers.OrderBy(it => it.Key).LastOrDefault();
             var hasmore = listservers.Count() >= 1;
             // hasmore is passed as ignoreError. While other servers remain, a failed connection
             // shows no error. Only the attempt made with hasmore false reports its failure.
@@ -615,9 +615,9 @@ namespace OnlinePayment
             // All 255 bytes are decoded, then cut at the first NUL. A buffer holding "A\0"
             // followed by zeros gives "A".
             this.CliSiTefVersion = Encoding.ASCII.GetString(CliSiTefVersion, 0, CliSiTefVersion.Length);
-            this.CliSiTefVersion = this.CliSiTefVersion.Substring(0, this.CliSiTefVersion.IndexOf("\0"));
+            this.CliSiTefVersion = this.CliSiTefVersion.Split('\0')[0];
             this.CliSiTefIVersion = Encoding.ASCII.GetString(CliSiTefIVersion, 0, CliSiTefIVersion.Length);
-            this.CliSiTefIVersion = this.CliSiTefIVersion.Substring(0, this.CliSiTefIVersion.IndexOf("\0"));
+            this.CliSiTefIVersion = this.CliSiTefIVersion.Split('\0')[0];
             // The second version is appended after a slash only when it is not empty. "A" and "B"
             // give "Versão SiTef: A/B", and "A" with an empty second gives "Versão SiTef: A".
             ClientVersion = "Versão SiTef: " + this.CliSiTefVersion + (string.IsNullOrEmpty(this.CliSiTefIVersion) ? "" : "/" + this.CliSiTefIVersion);

@@ -198,8 +198,8 @@ public partial class Sitef
             OnDisplayMessage(this, args);
 
             PinPadPort = port;
-            var currentProcess = Process.GetCurrentProcess ();
-            var teste = Process.Start (currentProcess.ProcessName + ".exe", $"FINDPINPAD {this.PinPadPort}")!;
+            using var currentProcess = Process.GetCurrentProcess ();
+            using var teste = Process.Start (currentProcess.ProcessName + ".exe", $"FINDPINPAD {this.PinPadPort}")!;
 
             if (!teste.WaitForExit (5000)) {
                 teste.Kill ();
@@ -418,10 +418,9 @@ public partial class Sitef
             // Type 0 is sent for card operations and, when NoRestrictions is set, for every type
             // except administration; otherwise the numeric OperationType value is sent.
             var cType = ((NoRestrictions && operationInfo.OperationType != OnlinePaymentType.Administration) || operationInfo.OperationType == OnlinePaymentType.Cards) ? 0 : (int)operationInfo.OperationType; //Tipo da Operação
-            // The value uses a comma decimal separator, for example 1234.5 becomes "1.234,50"
-            // under an invariant-style N2 format, then "1,234,50" after the replace; prepaid
-            // charge always sends "0,00".
-            var cValue = (operationInfo.OperationType == OnlinePaymentType.PrePaidCharge) ? "0,00" : operationInfo.ValorTotal.ToString("N2").Replace('.', ',');
+            // The value uses a comma decimal separator and no group separator, for example 1234.5
+            // becomes "1234,50"; prepaid charge always sends "0,00".
+            var cValue = (operationInfo.OperationType == OnlinePaymentType.PrePaidCharge) ? "0,00" : operationInfo.ValorTotal.ToString("F2").Replace('.', ',');
             CurrentDateTime = DateTime.Now;
             Operator = Operator ?? "";
             var cDate = CurrentDateTime.ToString("yyyyMMdd");

@@ -95,18 +95,8 @@ namespace OnlinePayment
 
 			try
 			{
-				foreach (var transaction in _pendingToConfirm)
-				{
-					CurrentFiscalReceipt = transaction.FiscalNumber;
-					// A restore point without a date falls back to the current time, since the
-					// confirmation is keyed by receipt and date.
-					CurrentDateTime = transaction.DateTime == DateTime.MinValue ? DateTime.Now : transaction.DateTime;
-					ConfirmCurrentOperation(transaction.PaymentNumber);
-				}
-
-				// Confirmations above are sent before the exclusive access check, so a false
-				// return here can still leave them confirmed on the service while
-				// _pendingToConfirm is kept.
+				// Nothing is confirmed unless the exclusive access is had, so a false return leaves
+				// _pendingToConfirm for a retry.
 				if (_acessoExclusivoStartOperation != null || !AcessoExclusivo("FinishTransactions", "EndOperation", ref _acessoExclusivoEndOperation) )
 				{
 					LogConfig.Debug("Sitef - FinishTransactions - Already in operation active");
@@ -116,6 +106,15 @@ namespace OnlinePayment
 				// Marks that the end-operation lock was taken, so finally releases it only in that
 				// case and not when the check above failed.
 				allGot = true;
+
+				foreach (var transaction in _pendingToConfirm)
+				{
+					CurrentFiscalReceipt = transaction.FiscalNumber;
+					// A restore point without a date falls back to the current time, since the
+					// confirmation is keyed by receipt and date.
+					CurrentDateTime = transaction.DateTime == DateTime.MinValue ? DateTime.Now : transaction.DateTime;
+					ConfirmCurrentOperation(transaction.PaymentNumber);
+				}
 
 				// Anything still in the restore points that was not confirmed above gets cancelled
 				// at this point.
@@ -410,7 +409,7 @@ namespace OnlinePayment
 
 			// The reply holds a two-digit length at offset 2 and the data at offset 4; for the
 			// two-field request a second length sits at offset 12 with data at 14.
-			if(maxSize <= 12)
+			if(maxSize <= 11)
 				return s.Substring(4, int.Parse(s.Substring(2, 2)));
 			
 			return s.Substring(4, int.Parse(s.Substring(2, 2))) + s.Substring(14, int.Parse(s.Substring(12, 2)));

@@ -451,7 +451,7 @@ namespace OnlinePayment
 			DisplayErrorEventArgs args = new DisplayErrorEventArgs();
 			// Dialog texts are user-facing Portuguese strings shown as they are.
 			args.Title = "Atenção";
-			if (string.IsNullOrEmpty(this.Company) || string.IsNullOrEmpty(this.Terminal) || string.IsNullOrEmpty(this.ServerAddress))
+			if (string.IsNullOrEmpty(this.Company) || string.IsNullOrEmpty(this.Terminal) || string.IsNullOrEmpty(this.ServerAddress) || string.IsNullOrEmpty(this.PinPadPort))
 			{
 				// Counts the empty settings so the message can use the singular or plural wording.
 				int missing = 0;

@@ -37,12 +37,12 @@ namespace OnlinePayment
 
         /// <summary>
         /// Take throws InvalidOperationException once the queue is completed and empty, which is
-        /// logged. Since _isRunning is already false by then, the loop ends. Any other exception is
-        /// logged and rethrown, which ends the thread.
+        /// logged. The loop ends once the queue is completed and every queued action has run. Any
+        /// other exception is logged and rethrown, which ends the thread.
         /// </summary>
         private void ThreadLoop()
         {
-            while (_isRunning)
+            while (!_taskQueue.IsCompleted)
             {
                 try
                 {
@@ -62,8 +62,7 @@ namespace OnlinePayment
         }
 
         /// <summary>
-        /// Action failures are logged and the task completes with false instead of faulting. The
-        /// task never completes if the queue is completed before the action runs.
+        /// Action failures are logged and the task completes with false instead of faulting.
         /// </summary>
         public Task ExecuteAsync(Action action)
         {

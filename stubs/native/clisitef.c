@@ -316,9 +316,12 @@ int IniciaFuncaoSiTefInterativo(int function, const char *value, const char *cou
     if (function != 0 && function != 2 && function != 3 && function != 110 && function != 111 && function != 122 && function != 200 && function != 300) return -3;
     memset(&op, 0, sizeof op);
     op.function = function;
-    op.active = 1;
-    for (const char *c = value; c && *c; c++)
+    /* The amount is digits with one decimal comma ("1234,50"); anything else is an invalid parameter. */
+    for (const char *c = value, *comma = NULL; c && *c; c++)
         if (*c >= '0' && *c <= '9') op.cents = op.cents * 10 + *c - '0';
+        else if (*c != ',' || comma) return -20;
+        else comma = c;
+    op.active = 1;
     snprintf(op.coupon, sizeof op.coupon, "%s", coupon ? coupon : "");
     snprintf(op.date, sizeof op.date, "%s", date ? date : "");
     snprintf(op.time, sizeof op.time, "%s", time_ ? time_ : "");
