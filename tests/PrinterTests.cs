@@ -2,11 +2,13 @@ using PrinterNodeInterop;
 using System;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 using static Tests.Host;
@@ -156,6 +158,11 @@ namespace Tests
             var danfe = new DanfeInterop();
             var margins = danfe.GetMargin("2,1.5,5,3");
             Assert.Equal(new[] { 2, 1.5, 5, 3 }, new[] { margins.Left, margins.Right, margins.Top, margins.Bottom });
+            // The dot is the decimal separator whatever the culture.
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR");
+            try { Assert.Equal(1.5, danfe.GetMargin("2,1.5,5,3").Right); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
             margins = danfe.GetMargin("2");
             Assert.Equal(new[] { 2.0, 0, 0, 0 }, new[] { margins.Left, margins.Right, margins.Top, margins.Bottom });
             margins = danfe.GetMargin("2,x");

@@ -2,6 +2,7 @@ using InteropTools;
 using Linx.Nfe.DanfeGenerator;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Drawing.Printing;
 using System.IO;
 using System.IO.Compression;
@@ -112,15 +113,15 @@ namespace PrinterNodeInterop
         {
             try
             {
-                // Parsing uses the current culture, so on a culture with a comma decimal separator
-                // "1,5" splits into two fields instead of reading as 1.5.
+                // The comma splits the fields and the dot is the decimal separator, whatever the
+                // current culture, so "1,5" is two fields and not 1.5.
                 var margins = marginsString.Split(',');
                 return new PrinterMargin()
                 {
-                    Left = margins.Length > 0 ? double.Parse(margins[0]) : 0,
-                    Right = margins.Length > 1 ? double.Parse(margins[1]) : 0,
-                    Top = margins.Length > 2 ? double.Parse(margins[2]) : 0,
-                    Bottom = margins.Length > 3 ? double.Parse(margins[3]) : 0,
+                    Left = margins.Length > 0 ? double.Parse(margins[0], CultureInfo.InvariantCulture) : 0,
+                    Right = margins.Length > 1 ? double.Parse(margins[1], CultureInfo.InvariantCulture) : 0,
+                    Top = margins.Length > 2 ? double.Parse(margins[2], CultureInfo.InvariantCulture) : 0,
+                    Bottom = margins.Length > 3 ? double.Parse(margins[3], CultureInfo.InvariantCulture) : 0,
                 };
             }
             catch

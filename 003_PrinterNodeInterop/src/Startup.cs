@@ -125,7 +125,7 @@ namespace PrinterNodeInterop
                     info.WindowStyle = ProcessWindowStyle.Hidden;
                     info.CreateNoWindow = true;
 
-                    Process p = new Process();
+                    using Process p = new Process();
                     p.StartInfo = info;
                     p.Start();
 
@@ -235,11 +235,13 @@ namespace PrinterNodeInterop
 
                     pDoc.PrintPage += new PrintPageEventHandler((sender1, e1) =>
                     {
+                        using var font = new System.Drawing.Font("Courier New", 8);
+                        using var brush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
                         e1.Graphics.DrawString
                         (
                             sValue,
-                            new System.Drawing.Font("Courier New", 8),
-                            new System.Drawing.SolidBrush(System.Drawing.Color.Black),
+                            font,
+                            brush,
                             new System.Drawing.RectangleF(0, 0, pDoc.DefaultPageSettings.PrintableArea.Width, pDoc.DefaultPageSettings.PrintableArea.Height)
                         );
                     });
