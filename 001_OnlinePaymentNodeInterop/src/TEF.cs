@@ -275,9 +275,9 @@ namespace OnlinePaymentNodeInterop
 
             if (RequestDataEvent != null)
             {
-                // Any cancel left over from an earlier prompt is cleared before this prompt is
-                // sent to the host. Otherwise the wait loop below would cancel it at once.
-                lock (this) { _cancelWaitingOperation = false; }
+                // Any cancel or answer left over from an earlier prompt is cleared before this
+                // prompt is sent to the host. Otherwise the wait loop below would take it at once.
+                lock (this) { _cancelWaitingOperation = false; _selectedDataValue = ""; }
 
                 // Two library prompts are replaced with the texts the host displays. Any message
                 // containing "(MMAA)" or "(MM/AA)" becomes "VALIDADE: MM/AA", whatever else it
@@ -392,7 +392,7 @@ namespace OnlinePaymentNodeInterop
 
             if (DisplayMenuEvent != null)
             {
-                lock (this) { _cancelWaitingOperation = false; }
+                lock (this) { _cancelWaitingOperation = false; _selectedDisplayManeu = -1; }
 
                 e.BrandCode = GetBrand();
                 e.OptionsList = e.Options.ToArray();
@@ -1087,9 +1087,9 @@ namespace OnlinePaymentNodeInterop
         {
             LogConfig.Debug($"Interop - {nameof(IsInitialized)} - Args: {JsonConvert.SerializeObject(input)}");
 
-            // The terminal counts as ready only when the library has initialized and no pinpad
-            // error has been seen since this instance was created.
-            return await Task.FromResult(OnlinePayment.Initialized && !_hasPinpadError);
+            // The terminal counts as ready only when a provider is set up, the library has
+            // initialized and no pinpad error has been seen since this instance was created.
+            return await Task.FromResult(OnlinePayment != null && OnlinePayment.Initialized && !_hasPinpadError);
         }
 
         #endregion
