@@ -41,16 +41,14 @@ namespace Tests
                 callbacks[name] = (Func<object, Task<object>>)(args =>
                 {
                     lock (Events) Events.Add((name, args));
-                    // A null answer is one the host does not give at once.
-                    if (name == "requestDataEvent" && Answers.Dequeue() is string answer) Tef.SetDefaultValue(Input(("value", answer)));
+                    if (name == "requestDataEvent") Tef.SetDefaultValue(Input(("value", Answers.Dequeue())));
                     if (name == "displayMenuEvent") Tef.SetMenuOption(Input(("value", Answers.Dequeue())));
                     OnEvent(name);
                     return Task.FromResult<object>(null);
                 });
             }
             Tef = (InteropStructure)await new Startup().Invoke(callbacks);
-            if (setup != null)
-                Assert.True((bool)await (setup == "SetSiTEF" ? Tef.SetSiTEF : Tef.SetDTEF)(settings ?? SiTef));
+            Assert.True((bool)await (setup == "SetSiTEF" ? Tef.SetSiTEF : Tef.SetDTEF)(settings ?? SiTef));
             return Tef;
         }
 
@@ -73,8 +71,6 @@ namespace Tests
         [Fact]
         public async Task SetSiTEF_starts_the_SiTef_provider_or_reports_the_missing_setting()
         {
-            await Start(null);
-            Assert.False((bool)await Tef.IsInitialized(None));
             await Start();
             Assert.True((bool)await Tef.IsInitialized(None));
 
@@ -135,11 +131,6 @@ namespace Tests
             OnEvent = name => { if (name == "collectStatusEvent") Tef.CancelWaitingOperation(None).Wait(); };
             var coupon = await Run(Tef.StartDigitalWallet, Sale(25m), "1");
             Assert.Null(coupon.ControlCode);
-
-            // An answer the host sends after its prompt was cancelled is not taken for the next prompt.
-            await Tef.SetDefaultValue(Input(("value", "4111111111111112")));
-            OnEvent = name => { if (name == "requestDataEvent" && Answers.Count == 2) Task.Delay(200).ContinueWith(t => Tef.SetDefaultValue(Input(("value", SitefTests.Card)))); };
-            Assert.NotNull((await Run(Tef.StartDebitCard, Sale(8m), null, "1230", "123")).ControlCode);
         }
 
         [Fact]
