@@ -27,7 +27,7 @@ for (const name of ['collectStatusEvent', 'defaultValueEvent', 'displayMenuEvent
 }
 
 const startup = edge.func({
-    assemblyFile: path.join(__dirname, '../001_OnlinePaymentNodeInterop/bin/Debug/net48/OnlinePaymentNodeInterop.dll'),
+    assemblyFile: path.join(__dirname, '../OnlinePaymentNodeInterop/bin/Debug/net48/OnlinePaymentNodeInterop.dll'),
     typeName: 'OnlinePaymentNodeInterop.Startup',
     methodName: 'Invoke'
 });

@@ -6,7 +6,7 @@ const edge = require('edge-js');
 
 const [name, json] = process.argv.slice(2);
 const startup = edge.func({
-    assemblyFile: path.join(__dirname, '../003_PrinterNodeInterop/bin/Debug/net48/PrinterNodeInterop.dll'),
+    assemblyFile: path.join(__dirname, '../PrinterNodeInterop/bin/Debug/net48/PrinterNodeInterop.dll'),
     typeName: 'PrinterNodeInterop.Startup',
     methodName: 'Invoke'
 });
