@@ -12,13 +12,13 @@ namespace PrinterNodeInterop
 {
     public class Startup
     {
-        public IPrinter PrinterInterop { get; set; }
+        public Printer PrinterInterop { get; set; }
 
         public Startup()
         {
             // The printer list is captured once, when the object is built, so printers installed
             // later are not seen until a new Startup is made.
-            PrinterInterop = new IPrinter();
+            PrinterInterop = new Printer();
         }
 
         /// <summary>
@@ -55,14 +55,14 @@ namespace PrinterNodeInterop
         public Func<object, Task<object>> GenerateGuid { get; set; }
     }
 
-    public class IPrinter
+    public class Printer
     {
         /// <summary>
         /// The keys are 1-based positions in install order. Lookups only use the values.
         /// </summary>
         Dictionary<int, string> _printers = new Dictionary<int, string>();
 
-        public IPrinter()
+        public Printer()
         {
             var i = 0;
             foreach (var printer in PrinterSettings.InstalledPrinters)
@@ -76,7 +76,7 @@ namespace PrinterNodeInterop
 
         public async Task<object> PrintDANFE(object input)
         {
-            var iprinter = new DanfeInterop();
+            var danfeInterop = new DanfeInterop();
             string printerName = input.GetPropValue("printerName");
             var errorMsg = "";
 
@@ -84,7 +84,7 @@ namespace PrinterNodeInterop
             // only a message comes back.
             if (IsAvailablePrinter(printerName))
             {
-                var result = await iprinter.PrintDANFE
+                var result = await danfeInterop.PrintDANFE
                        (
                            printerName,
                            int.Parse(input.GetPropValue("docType")), // 0- NFCe, 1- CFe SAT, 2- NFCe Cancel, 3- CFe SAT Cancel
