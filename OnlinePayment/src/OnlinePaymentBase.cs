@@ -257,9 +257,9 @@ namespace OnlinePayment
         /// </summary>
         public virtual void ClearRestorePoint()
         {
-            List<string> mystringlist = RegistryTools.CurrentUserEnumValues("OnlinePaymentsRestorePoint");
-            LogConfig.Debug($"Base - ClearRestorePoint - operations [ {string.Join(";", mystringlist)} ]");
-            foreach (string valueName in mystringlist)
+            List<string> valueNames = RegistryTools.CurrentUserEnumValues("OnlinePaymentsRestorePoint");
+            LogConfig.Debug($"Base - ClearRestorePoint - operations [ {string.Join(";", valueNames)} ]");
+            foreach (string valueName in valueNames)
             {
                 RegistryTools.CurrentUserDeleteValue("OnlinePaymentsRestorePoint", valueName);
             }
@@ -352,7 +352,7 @@ namespace OnlinePayment
             return true;
         }
 
-        public virtual bool ConfiguraCNPJEstabelecimento(string cnpjEstabeleciomento)
+        public virtual bool ConfiguraCNPJEstabelecimento(string cnpjEstabelecimento)
         {
             return false;
         }

@@ -306,21 +306,21 @@ public partial class Sitef
 
     public override bool StartOperation (ref OperationInfo operationInfo)
     {
-        bool revancheReleased = false;
+        bool exclusiveAccessTaken = false;
         try
         {
             base.StartOperation(ref operationInfo);
 
             LogConfig.Debug($"SiTef - StartOperation - OperationType: {operationInfo.OperationType} - NumeroCupom/CurrentFiscalReceipt: {operationInfo.NumeroCupom}");
 
-            // Only one StartOperation may run at a time. revancheReleased is set only after the
+            // Only one StartOperation may run at a time. exclusiveAccessTaken is set only after the
             // lock is taken, so the finally block releases only a lock this call holds.
             if (!AcessoExclusivo("StartOperation", "StartOperation", ref _acessoExclusivoStartOperation))
             {
                 LogConfig.Debug("SiTef - StartOperation - Already in operation active");
                 return false;
             }
-            revancheReleased = true;
+            exclusiveAccessTaken = true;
 
             _operacaoCancelada = false;
             _awaitPinPad = false;
@@ -485,7 +485,7 @@ public partial class Sitef
         {
             // The card-wait token is cleared only when the lock was taken, which is also when it
             // was created.
-            if (revancheReleased) {
+            if (exclusiveAccessTaken) {
                 LiberarAcessoExclusivo("StartOperation", ref _acessoExclusivoStartOperation);
                 _cancTokenAwaitCard = null;
             }

@@ -236,9 +236,9 @@ namespace OnlinePayment
             return true;
         }
 
-        public override bool ConfiguraCNPJEstabelecimento(string cnpjEstabeleciomento)
+        public override bool ConfiguraCNPJEstabelecimento(string cnpjEstabelecimento)
         {
-            SetCnpjValue(cnpjEstabeleciomento);
+            SetCnpjValue(cnpjEstabelecimento);
             return true;
         }
 

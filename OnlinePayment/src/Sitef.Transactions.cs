@@ -91,7 +91,7 @@ namespace OnlinePayment
 		{
 			LogConfig.Debug($"SiTef - FinishTransactions - clearRestorePoint: {clearRestorePoint}");
 
-			bool allGot = false;
+			bool exclusiveAccessTaken = false;
 
 			try
 			{
@@ -105,7 +105,7 @@ namespace OnlinePayment
 
 				// Marks that the end-operation lock was taken, so finally releases it only in that
 				// case and not when the check above failed.
-				allGot = true;
+				exclusiveAccessTaken = true;
 
 				foreach (var transaction in _pendingToConfirm)
 				{
@@ -134,7 +134,7 @@ namespace OnlinePayment
 			}
 			finally
 			{
-				if (allGot)
+				if (exclusiveAccessTaken)
                    LiberarAcessoExclusivo("FinishTransactions", ref _acessoExclusivoEndOperation);
 
 			}

@@ -392,7 +392,7 @@ namespace OnlinePaymentNodeInterop
 
             if (DisplayMenuEvent != null)
             {
-                lock (this) { _cancelWaitingOperation = false; _selectedDisplayManeu = -1; }
+                lock (this) { _cancelWaitingOperation = false; _selectedDisplayMenu = -1; }
 
                 e.BrandCode = GetBrand();
                 e.OptionsList = e.Options.ToArray();
@@ -401,7 +401,7 @@ namespace OnlinePaymentNodeInterop
 
                 if (AsyncExecution)
                 {
-                    // This works like the RequestData loop, but polls _selectedDisplayManeu, which
+                    // This works like the RequestData loop, but polls _selectedDisplayMenu, which
                     // SetMenuOption fills. The value -1 means no choice has been made yet, so
                     // option -1 can never be picked.
                     while (true)
@@ -416,12 +416,12 @@ namespace OnlinePaymentNodeInterop
                             return;
                         }
 
-                        if (_selectedDisplayManeu != -1)
+                        if (_selectedDisplayMenu != -1)
                         {
-                            e.Value = _selectedDisplayManeu;
+                            e.Value = _selectedDisplayMenu;
                             // The choice is reset to -1 after use, so a stale choice cannot answer
                             // the next menu.
-                            lock (this) { _selectedDisplayManeu = -1; }
+                            lock (this) { _selectedDisplayMenu = -1; }
                             break;
                         }
 
@@ -920,7 +920,7 @@ namespace OnlinePaymentNodeInterop
 
         #region "SetMenuOption"
 
-        private int _selectedDisplayManeu = -1;
+        private int _selectedDisplayMenu = -1;
         public async Task<object> SetMenuOption(object input)
         {
             _lastLogOnCollectStatus = string.Empty;
@@ -930,7 +930,7 @@ namespace OnlinePaymentNodeInterop
             {
                 // Storing a choice wakes the DisplayMenu wait loop on its next poll. A value of -1
                 // looks like no choice to that loop.
-                _selectedDisplayManeu = int.Parse(ObjectExtension.GetPropValue(input, "value"));
+                _selectedDisplayMenu = int.Parse(ObjectExtension.GetPropValue(input, "value"));
             }
 
             return await Task.FromResult(true);
