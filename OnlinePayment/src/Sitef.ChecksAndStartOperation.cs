@@ -36,7 +36,7 @@ public partial class Sitef
         LogConfig.Debug($"SiTef - CheckServer - IniciaFuncaoSiTefInterativo - CurrentFiscalReceipt: {CurrentFiscalReceipt}");
 
         int intReturn = IniciaFuncaoSiTefInterativo (
-            111
+            (int)OnlinePaymentType.Communication
             , ""
             , CurrentFiscalReceipt
             , dt

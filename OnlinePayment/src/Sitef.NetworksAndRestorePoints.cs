@@ -130,41 +130,41 @@ namespace OnlinePayment
             restorePoint.NSU = "";
             // NSU takes the first non-empty of fields 133, 134 and 135, in that order; it stays
             // empty if none has a value.
-            if (OperationData.ContainsKey(133) && !string.IsNullOrEmpty(OperationData[133]))
+            if (OperationData.ContainsKey(OperationResult.NSU) && !string.IsNullOrEmpty(OperationData[OperationResult.NSU]))
             {
-                restorePoint.NSU = OperationData[133];
+                restorePoint.NSU = OperationData[OperationResult.NSU];
             }
-            else if (OperationData.ContainsKey(134) && !string.IsNullOrEmpty(OperationData[134]))
+            else if (OperationData.ContainsKey(OperationResult.NSUHost) && !string.IsNullOrEmpty(OperationData[OperationResult.NSUHost]))
             {
-                restorePoint.NSU = OperationData[134];
+                restorePoint.NSU = OperationData[OperationResult.NSUHost];
             }
-            else if (OperationData.ContainsKey(135) && !string.IsNullOrEmpty(OperationData[135]))
+            else if (OperationData.ContainsKey(OperationResult.CodigoAutorizacao) && !string.IsNullOrEmpty(OperationData[OperationResult.CodigoAutorizacao]))
             {
-                restorePoint.NSU = OperationData[135];
+                restorePoint.NSU = OperationData[OperationResult.CodigoAutorizacao];
             }
 
             restorePoint.NSUHost = "";
             // NSUHost reads only field 134, so it can match NSU when field 133 is empty.
-            if (OperationData.ContainsKey(134) && !string.IsNullOrEmpty(OperationData[134]))
+            if (OperationData.ContainsKey(OperationResult.NSUHost) && !string.IsNullOrEmpty(OperationData[OperationResult.NSUHost]))
             {
-                restorePoint.NSUHost = OperationData[134];
+                restorePoint.NSUHost = OperationData[OperationResult.NSUHost];
             }
 
             // Codes that are not in the table leave the network fields unset and keep
             // AdministratorDocument as it was.
-            if (OperationData.ContainsKey(131) && RedesAutorizadoras.ContainsKey(OperationData[131]))
+            if (OperationData.ContainsKey(OperationResult.Rede) && RedesAutorizadoras.ContainsKey(OperationData[OperationResult.Rede]))
             {
-                restorePoint.IdRedeAutorizadora = RedesAutorizadoras[OperationData[131]].Code;
-                restorePoint.RedeAutorizadora = RedesAutorizadoras[OperationData[131]].Description;
+                restorePoint.IdRedeAutorizadora = RedesAutorizadoras[OperationData[OperationResult.Rede]].Code;
+                restorePoint.RedeAutorizadora = RedesAutorizadoras[OperationData[OperationResult.Rede]].Description;
 
                 // usar o valor da rede autorizadora para preencher o cnpj da administradora
-                AdministratorDocument = RedesAutorizadoras[OperationData[131]].Cnpj;
+                AdministratorDocument = RedesAutorizadoras[OperationData[OperationResult.Rede]].Cnpj;
             }
             // An unknown brand code leaves IdBandeira and Bandeira unset.
-            if (OperationData.ContainsKey(132) && Bandeiras.ContainsKey(OperationData[132]))
+            if (OperationData.ContainsKey(OperationResult.BandeiraCartao) && Bandeiras.ContainsKey(OperationData[OperationResult.BandeiraCartao]))
             {
-                restorePoint.IdBandeira = Bandeiras[OperationData[132]].Code;
-                restorePoint.Bandeira = Bandeiras[OperationData[132]].Description;
+                restorePoint.IdBandeira = Bandeiras[OperationData[OperationResult.BandeiraCartao]].Code;
+                restorePoint.Bandeira = Bandeiras[OperationData[OperationResult.BandeiraCartao]].Description;
             }
 
             // Field 161 is copied as is, even when empty; "0" is used only when the field is
