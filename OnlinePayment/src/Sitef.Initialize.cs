@@ -54,7 +54,7 @@ namespace OnlinePayment
                 FindPinPad();
             }
             //Verificando se o arquivo CliSiTef.ini existe; caso não exista, grava as configurações necessárias definidas pela Cielo
-            bool exists = System.IO.File.Exists(CurrentFolder + "\\CliSiTef.ini");
+            bool exists = File.Exists(CurrentFolder + "\\CliSiTef.ini");
 
 
             //Configurando o pinpad compartilhado como tipo de comunicação padrão do SiTef
@@ -80,7 +80,7 @@ namespace OnlinePayment
                 // gives "3" and "COM12" gives "12". "NENHUM" and names ending in a letter give "".
                 for (int i = PinPadPort.Length - 1; i >= 0; i--)
                 {
-                    if (Convert.ToChar(PinPadPort.Substring(i, 1)) >= '0' && Convert.ToChar(PinPadPort.Substring(i, 1)) <= '9')
+                    if (PinPadPort[i] >= '0' && PinPadPort[i] <= '9')
                     {
                         sPinPadPort = PinPadPort.Substring(i, 1) + sPinPadPort;
                         continue;

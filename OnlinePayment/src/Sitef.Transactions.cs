@@ -386,12 +386,9 @@ namespace OnlinePayment
 			string accessKey = "<PINPAD_ACCESS_KEY>";
 			string identifier = "<MERCHANT_TAX_ID>";
 
-
-			string key = "";
-
 			// Layout is "01", two-digit minSize, two-digit maxSize, message padded to 32 and
 			// confirmation to 16; e.g. sizes 4 and 8 give "010408" followed by the texts.
-			key = "01" + string.Format("{0:00}", minSize) + string.Format("{0:00}", maxSize) + message.PadRight(32) + confirmation.PadRight(16);
+			string key = "01" + string.Format("{0:00}", minSize) + string.Format("{0:00}", maxSize) + message.PadRight(32) + confirmation.PadRight(16);
 
 			if(maxSize > 11)
 			{

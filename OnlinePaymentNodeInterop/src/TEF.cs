@@ -759,7 +759,7 @@ namespace OnlinePaymentNodeInterop
             var operationInfo = new OperationInfo
             {
                 OperationType = OnlinePayment is Sitef ? OnlinePaymentType.DebitCard : OnlinePaymentType.Payment,
-                TipoOperacaoDebito = OnlinePayment is Sitef ? TipoOperacaoCartaoDebito.AV : TipoOperacaoCartaoDebito.AV,
+                TipoOperacaoDebito = TipoOperacaoCartaoDebito.AV,
                 ValorTotal = decimal.Parse(ObjectExtension.GetPropValue(input, "amount")),
                 NumeroCupom = long.Parse(ObjectExtension.GetPropValue(input, "coupon"))
             };

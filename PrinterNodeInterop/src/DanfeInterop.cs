@@ -40,10 +40,9 @@ namespace PrinterNodeInterop
                 int statType = cStat.InList(new string[] { "MC015", "M0015", "999", "M9999", "MC034" }) ? 2 : 1;
 
                 var reportProcessor = new Telerik.Reporting.Processing.ReportProcessor();
-                var standardPrintController = new System.Drawing.Printing.StandardPrintController();
                 // StandardPrintController prints without showing a progress dialog, which keeps
                 // the host from being blocked by a window.
-                reportProcessor.PrintController = standardPrintController;
+                reportProcessor.PrintController = new StandardPrintController();
                 var printer = new PrinterSettings();
                 printer.DefaultPageSettings.Margins.Left = 0;
                 printer.DefaultPageSettings.Margins.Top = 0;
@@ -80,11 +79,11 @@ namespace PrinterNodeInterop
                         if (!string.IsNullOrWhiteSpace(printer.PrinterName) && printer.PrinterName.ToUpper().Contains("EPSON"))
                             item.ReportDocument.PageSettings.Margins = new MarginsU(Unit.Mm(1.73), Unit.Mm(1.46), Unit.Mm(5), Unit.Mm(3));
                         else if (!string.IsNullOrWhiteSpace(printer.PrinterName) && printer.PrinterName.ToUpper().Contains("ELGIN"))
-                            item.ReportDocument.PageSettings.Margins = new MarginsU(Unit.Mm(2.7), Unit.Mm(1.3999998092651367), Unit.Mm(5), Unit.Mm(3));
+                            item.ReportDocument.PageSettings.Margins = new MarginsU(Unit.Mm(2.7), Unit.Mm(1.4), Unit.Mm(5), Unit.Mm(3));
                         else if (!string.IsNullOrWhiteSpace(printer.PrinterName) && printer.PrinterName.ToUpper().Contains("SWEDA"))
-                            item.ReportDocument.PageSettings.Margins = new MarginsU(Unit.Mm(0.3999998092651367), Unit.Mm(3.7), Unit.Mm(5), Unit.Mm(3));
+                            item.ReportDocument.PageSettings.Margins = new MarginsU(Unit.Mm(0.4), Unit.Mm(3.7), Unit.Mm(5), Unit.Mm(3));
                         else
-                            item.ReportDocument.PageSettings.Margins = new MarginsU(Unit.Mm(0), Unit.Mm(4.199999809265137), Unit.Mm(5), Unit.Mm(3));
+                            item.ReportDocument.PageSettings.Margins = new MarginsU(Unit.Mm(0), Unit.Mm(4.2), Unit.Mm(5), Unit.Mm(3));
                     }
                     // PrintReport runs on a worker thread and is awaited before the next report
                     // starts, so the pages of one receipt never interleave.
@@ -153,12 +152,12 @@ namespace PrinterNodeInterop
 
                         // Values that are empty or whitespace are left unset so the generator
                         // keeps its own default.
-                        if (!String.IsNullOrEmpty(impDestConsumidor) && !String.IsNullOrWhiteSpace(impDestConsumidor))
+                        if (!string.IsNullOrWhiteSpace(impDestConsumidor))
                         {
                             danVendaCaptura.impDestConsumidor = impDestConsumidor;
                         }
 
-                        if (!String.IsNullOrEmpty(mensagem) && !String.IsNullOrWhiteSpace(mensagem))
+                        if (!string.IsNullOrWhiteSpace(mensagem))
                         {
                             danVendaCaptura.Mensagem = mensagem;
                         }
@@ -179,7 +178,7 @@ namespace PrinterNodeInterop
                             Tipo = statTipo
                         };
 
-                        if (!String.IsNullOrEmpty(impDestConsumidor) && !String.IsNullOrWhiteSpace(impDestConsumidor))
+                        if (!string.IsNullOrWhiteSpace(impDestConsumidor))
                         {
                             danVendaCaptura.impDestConsumidor = impDestConsumidor;
                         }

@@ -135,7 +135,7 @@ namespace PrinterNodeInterop
                     // The three-second wait gives the program time to spool the job before its
                     // window is closed or the process is killed.
                     Thread.Sleep(3000);
-                    if (false == p.CloseMainWindow())
+                    if (!p.CloseMainWindow())
                         p.Kill();
 
                     // True only means the program was started and closed. It does not confirm that
@@ -158,7 +158,7 @@ namespace PrinterNodeInterop
 
         public async Task<object> SendPDFToPrinter(object input)
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 var excMsg = "";
                 try
@@ -196,8 +196,6 @@ namespace PrinterNodeInterop
 
                 return excMsg;
             });
-
-            return result;
         }
 
         private bool IsAvailablePrinter(string printerName)
@@ -229,9 +227,8 @@ namespace PrinterNodeInterop
                 // does not fit on one page is cut off, because HasMorePages is never set.
                 if (IsAvailablePrinter(printerName)) // Impressora encontrada
                 {
-                    var pDoc = new System.Drawing.Printing.PrintDocument();
-                    var standardPrintController = new System.Drawing.Printing.StandardPrintController();
-                    pDoc.PrintController = standardPrintController;
+                    var pDoc = new PrintDocument();
+                    pDoc.PrintController = new StandardPrintController();
 
                     pDoc.PrintPage += new PrintPageEventHandler((sender1, e1) =>
                     {

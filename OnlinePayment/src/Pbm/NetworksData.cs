@@ -31,7 +31,7 @@ namespace OnlinePayment.Pbm
             try
             {
                 //  pegar dados de cada rede
-                foreach (var dataNetwork in new List<string>(networksData.ToString().Split(39)))
+                foreach (var dataNetwork in networksData.Split(39))
                 {
                     // checar se o dado está no modelo(size/length) especificado pelo aplicativo.
                     if (dataNetwork.Length == 39)
